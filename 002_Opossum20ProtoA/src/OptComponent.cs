@@ -237,9 +237,8 @@ namespace Opossum2_0_Proto_A
         {
             GhInOut = new GrasshopperInOut(this);
 
-            // SetOutput runs in this first test and again in the next branch. The "Objective
-            // failed" message shows only if the second call fails after the first one succeeded.
-            if (!GhInOut.SetInputs() || !GhInOut.SetOutput())
+            // Each step is tested on its own, so the message names the one that failed.
+            if (!GhInOut.SetInputs())
             {
                 ErrorMessage.ShowError("Getting Variables failed", true);
             }

@@ -1429,6 +1429,7 @@ namespace Opossum2_0_Proto_A
                         GH_DocumentObject.Menu_AppendItem(toolStripDropDownMenu, strMenuTexts[4],
                             MenuRemoveSelectedLinks, MenuRemoveSelectedLinksEnabled());
                 }
+                toolStripDropDownMenu.Closing += MenuClosingEventHandler;
                 toolStripDropDownMenu.Show(Instances.ActiveCanvas, pt);
                 componentAttributes._dropDownMenuShown = true;
                 // The post-paint handler draws the highlight box for the submenu entry under the

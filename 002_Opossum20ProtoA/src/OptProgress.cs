@@ -133,8 +133,8 @@ namespace Opossum2_0_Proto_A
                 return true;
             }
 
-            // target objective
-            if (bolTargetObjValue && _bestValue <= targetObjValue)
+            // target objective, reached from below when maximizing (best values keep the model's sign)
+            if (bolTargetObjValue && (OptLoop.BolMaximize ? _bestValue >= targetObjValue : _bestValue <= targetObjValue))
             {
                 _resultType = OptLoopResults.ResultType.TargetObjVal;
                 Debug.WriteLine("Optimization stopped: Target Objective reached");

@@ -22,7 +22,8 @@ namespace Opossum2_0_Proto_A.Solvers
                 new RBFOpt(),
                 new CMAES(sliderValues),
                 new RBFMOpt(),
-                new PygmoMOO() // Pygmo multi-objective
+                new PygmoMOO(), // Pygmo multi-objective
+                new RandomSearch() // last, so no earlier preset index moves
             };
         }
 
