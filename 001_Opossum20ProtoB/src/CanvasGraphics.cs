@@ -334,12 +334,12 @@ namespace Opossum2_0_Proto_B
 
                 // 3) Create the SliderDragControl
                 var sliderControl = new SliderDragControl(
-                    dotCanvas: dot,
-                    dotDiameter: DotRadius,
+                    canvas: dot,
+                    radius: DotRadius,
                     center: center,
                     corner: corner,
                     mainWindow: MainWindow,
-                    index: i
+                    axisNumber: i
                 );
                 _radialPlotControls.Add(sliderControl);
             }

@@ -440,7 +440,7 @@ namespace Opossum2_0_Proto_B
         private Canvas SetupPositionCross(CanvasGraphics canvasGraphics)
         {
             // The cross starts at the best simulated point.
-            Canvas positionCross = canvasGraphics.DrawCross(BestSimulatedPoint.Position, CrossSize, ropeThickness: 2.5);
+            Canvas positionCross = canvasGraphics.DrawCross(BestSimulatedPoint.Position, CrossSize, stroke: 2.5, strokeColor: Colors.White);
 
             _convexPolygon.MouseLeftButtonDown += ConvexHullLeftMouseClick;
             DragAndDropControl control = new DragAndDropControl(positionCross, _convexHull, this, CrossSize);
@@ -852,12 +852,12 @@ namespace Opossum2_0_Proto_B
 
             // Minimising keeps values below the upper fence together with NaN values. Maximising
             // keeps values above the lower fence. Any other type returns an empty list.
-            if (optType == OptimizationType.Min)
+            if (optType == OptimizationType.Minimize)
             {
                 pixelInfos.Select(kvp => kvp).ToList().ForEach(kvp =>
                 { if (kvp.Value < upperF || double.IsNaN(kvp.Value)) newPixelInfos.Add(kvp); });
             }
-            else if (optType == OptimizationType.Max)
+            else if (optType == OptimizationType.Maximize)
             {
                 pixelInfos.Select(kvp => kvp).ToList().ForEach(kvp =>
                 { if (kvp.Value > lowerF) newPixelInfos.Add(kvp); });
@@ -910,7 +910,7 @@ namespace Opossum2_0_Proto_B
             var newPixelDict = new Dictionary<Node2, PixelInfo>();
             // The extreme defaults to 0 when the type is neither Min nor Max.
             extreme = new KeyValuePair<OptimizationType, double>(optType, 0);
-            if(optType == OptimizationType.Min)
+            if(optType == OptimizationType.Minimize)
                 {
                     pixelDict.Select(kvp => kvp.Key).ToList().ForEach(node => 
                     { if (pixelDict[node].Value < upperF || double.IsNaN(pixelDict[node].Value)) newPixelDict.Add(node, pixelDict[node]); 
@@ -918,7 +918,7 @@ namespace Opossum2_0_Proto_B
                     extreme = new KeyValuePair<OptimizationType, double>(optType, upperF);
             }
                 
-            else if(optType == OptimizationType.Max)
+            else if(optType == OptimizationType.Maximize)
             {
                 pixelDict.Select(kvp => kvp.Key).ToList().ForEach(node =>
                 { if (pixelDict[node].Value > lowerF || double.IsNaN(pixelDict[node].Value)) newPixelDict.Add(node, pixelDict[node]); });
@@ -1531,9 +1531,8 @@ namespace Opossum2_0_Proto_B
         {
             // check is point already simulated
             int index = SimulatedPointsAll.FindIndex(x => x.Position == CurrentPosition);
-            // A match at index 0 is not caught by this check, so that point can be simulated
-            // again.
-            if (index > 0)
+            // Any match, index 0 included, means the point was simulated already.
+            if (index >= 0)
             {
                 return;
             }
@@ -1559,7 +1558,7 @@ namespace Opossum2_0_Proto_B
                 else
                 {
                     Debug.WriteLine("PJ SimulateButton_Click Optimization Type " + GhInOut.Component.optimizationType.ToString());
-                    if (GhInOut.Component.optimizationType == OptimizationType.Max && values != null && values.Count > 0)
+                    if (GhInOut.Component.optimizationType == OptimizationType.Maximize && values != null && values.Count > 0)
                     {
                         for (int i = 0; i < values.Count; i++)
                         {

@@ -43,30 +43,29 @@ namespace Opossum2_0_Proto_B
 			// example a cost of 5 becomes -5.
 			for(int i=0; i<values.Length; i++)
 			{
-				if (_component.optimizationType == OptimizationType.Min)
+				if (_component.optimizationType == OptimizationType.Minimize)
 					values[i] *= -1;
 			}
 
 			// Delete Duplicates!
+			var valueList = values.ToList();
 			for (int i=0;i<points.Count-1; ++i)
 			{
 				for (int k=i+1; k< points.Count; ++k)
 				{
 					// Points are compared element by element, so only exact duplicates count as
-					// equal.
+					// equal. A duplicate is dropped from both lists together, so they stay aligned.
 					if(points[i].SequenceEqual(points[k]))
 					{
-						// Removing a point shifts later points down by one while the values array
-						// keeps its length, so after a removal points[k] and values[k] no longer
-						// refer to the same sample.
 						points.RemoveAt(k);
-						values[k] = double.NaN;
+						valueList.RemoveAt(k);
+						--k;
 					}
 				}
 			}
 
 			Points = points;
-			Values = values;
+			Values = valueList.ToArray();
 			SetBounds();
 
 			return true;

@@ -453,7 +453,7 @@ namespace Opossum2_0_Proto_B
             max = double.NaN;
 
             // we are looking for a maximum
-            if (optType == OptimizationType.maximize)
+            if (optType == OptimizationType.Maximize)
             {
                 // use the observed lowest number, do not use the min bound 
                 min = vals.Min();
@@ -464,7 +464,7 @@ namespace Opossum2_0_Proto_B
             }
 
             // we are looking for a minimum
-            else if (optType == OptimizationType.minimize)
+            else if (optType == OptimizationType.Minimize)
             {
                 // For minimize, only the lower bound is derived; the upper bound is the observed
                 // maximum.
@@ -474,8 +474,8 @@ namespace Opossum2_0_Proto_B
                 max = vals.Max();
             }
 
-            // we are looking for a specific number
-            else if (optType == OptimizationType.target)
+            // no direction is known: the observed range
+            else if (optType == OptimizationType.Undefined)
             {
                 // use the observed lowest number, do not use the min bound 
                 min = vals.Min();

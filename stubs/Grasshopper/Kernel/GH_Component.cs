@@ -15,6 +15,7 @@ namespace Grasshopper.Kernel
         bool Locked { get; set; }
         bool Hidden { get; set; }
         bool Obsolete { get; }
+        System.Drawing.Bitmap Icon_24x24 { get; }
     }
 
     public class GH_ComponentParamServer : IEnumerable<IGH_Param>

@@ -75,6 +75,16 @@ namespace Grasshopper.Kernel
 
         public virtual GH_Document OnPingDocument() => Document;
 
+        /// <summary>Disconnects the object's inputs from their sources.</summary>
+        public void IsolateObject()
+        {
+            if (this is IGH_Component component)
+                foreach (var input in component.Params.Input)
+                    input.RemoveAllSources();
+            else
+                (this as IGH_Param)?.RemoveAllSources();
+        }
+
         public void RecordUndoEvent(string name)
         {
             OnPingDocument()?.UndoNames.Add(name);

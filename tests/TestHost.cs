@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Grasshopper.GUI;
+using Opossum.Example;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Opossum.Tests
+{
+    /// <summary>
+    /// Opens the stand-in editor on a fresh example document saved in its own temporary folder,
+    /// with the repository root as working folder (the settings name the solver stand-in from there).
+    /// </summary>
+    public sealed class TestHost : IDisposable
+    {
+        public GH_DocumentEditor Editor { get; }
+        public ExampleDocument Example { get; }
+        public string Folder { get; }
+
+        public TestHost()
+        {
+            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "solver")))
+                dir = dir.Parent;
+            Environment.CurrentDirectory = dir.FullName;
+            Folder = Path.Combine(Path.GetTempPath(), "opossum-tests", Guid.NewGuid().ToString("N"));
+            Editor = new GH_DocumentEditor();
+            Example = new ExampleDocument(Path.Combine(Folder, "test.gh"));
+            Editor.SetDocument(Example.Document);
+            Editor.Show();
+            Application.DoEvents();
+        }
+
+        /// <summary>
+        /// Pumps the UI thread until the condition holds; message boxes met on the way are closed
+        /// and their texts kept in Messages.
+        /// </summary>
+        public void PumpUntil(Func<bool> condition, int seconds = 60)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            using (var timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) => CloseMessageBoxes();
+                timer.Start();
+                while (!condition())
+                {
+                    Assert.True(DateTime.Now < end, "Timed out waiting on the UI");
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(5);
+                }
+            }
+        }
+
+        public List<string> Messages { get; } = new List<string>();
+
+        private void CloseMessageBoxes()
+        {
+            foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+            {
+                Messages.Add(string.Join(" ", form.Controls.Cast<Control>().Select(c => c.Text)));
+                form.Close();
+            }
+        }
+
+        public void Dispose()
+        {
+            foreach (var form in Editor.FormShepard.Forms)
+                form.Dispose();
+            Editor.Dispose();
+            try { Directory.Delete(Folder, true); } catch (IOException) { }
+        }
+    }
+}
