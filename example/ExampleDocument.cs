@@ -1,5 +1,8 @@
+using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Runtime.CompilerServices;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Special;
 using Grasshopper.GUI.Base;
@@ -18,7 +21,9 @@ namespace Opossum.Example
         public GH_NumberSlider[] Sliders { get; } = new GH_NumberSlider[3];
         public ObjectiveComponent Objectives { get; } = new ObjectiveComponent();
         public OptComponent Optimizer { get; } = new OptComponent();
-        public VisualizationComponent Explorer { get; } = new VisualizationComponent();
+
+        /// <summary>The explorer, or null where WPF cannot be loaded (Mono).</summary>
+        public GH_Component Explorer { get; private set; }
 
         /// <param name="filePath">Where the document counts as saved; the solver's files go beside it.</param>
         public ExampleDocument(string filePath)
@@ -47,11 +52,28 @@ namespace Opossum.Example
             Optimizer.ObjectiveGuids.Add(Objectives.Params.Output[0].InstanceGuid);
             Document.AddObject(Optimizer, false);
 
-            Explorer.Attributes.Pivot = new PointF(600, 230);
-            Explorer.Params.Input[0].AddSource(Optimizer.Params.Output[0]);
-            Document.AddObject(Explorer, false);
+            try
+            {
+                AddExplorer();
+            }
+            catch (TypeLoadException ex)
+            {
+                // The explorer's window is WPF; where WPF is missing (Mono) the explorer is left out.
+                Debug.WriteLine("Example: the explorer cannot be loaded here: " + ex.Message);
+            }
 
             Document.NewSolution(false);
+        }
+
+        /// <summary>Kept apart so that a runtime without WPF fails here and nowhere else.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void AddExplorer()
+        {
+            var explorer = new VisualizationComponent();
+            explorer.Attributes.Pivot = new PointF(600, 230);
+            explorer.Params.Input[0].AddSource(Optimizer.Params.Output[0]);
+            Document.AddObject(explorer, false);
+            Explorer = explorer;
         }
     }
 }

@@ -21,6 +21,21 @@ namespace Opossum.Tests
         public ExampleDocument Example { get; }
         public string Folder { get; }
 
+        /// <summary>
+        /// Under Mono the test assembly's config is not what the settings read, so the settings
+        /// that the example's App.config holds are set here: python3 runs the solver stand-in.
+        /// </summary>
+        static TestHost()
+        {
+            const string script = "stubs/solver/mopossum.py";
+            Opossum2_0_Proto_A.Properties.Settings.Default["pythonPath"] = "python3";
+            Opossum2_0_Proto_A.Properties.Settings.Default["mopossumPath"] = script;
+            Opossum2_0_Proto_A.Properties.Settings.Default["runPython"] = true;
+            Opossum2_0_Proto_B.Properties.Settings.Default["pythonPath"] = "python3";
+            Opossum2_0_Proto_B.Properties.Settings.Default["mopossumPath"] = script;
+            Opossum2_0_Proto_B.Properties.Settings.Default["runPython"] = true;
+        }
+
         public TestHost()
         {
             var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);

@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-"""Stand-in for the external solver program.
+r"""Stand-in for the external solver program.
 
 This file is a stand-in. It replaces the external command-line solver program
 that hosts RBFOpt, CMA-ES, RBFMOpt and pygmo's algorithms, so that the plug-ins
@@ -28,7 +28,7 @@ Solver protocol (IO_Python <-> solver program):
   contribution.
 - RBFOptModel: RBF interpolation through the state file's points (plus the
   --addNodes files), one value per line of --pointFile written to --valueFile.
-- "\\" in paths is read as a separator.
+- "\" in paths is read as a separator.
 
 Details of this stand-in:
 - Options: `--key value`, `--key=value` and bare flags (an option directly
@@ -381,10 +381,8 @@ class Search(object):
             return self.queue.pop(0)
         if not self.points or self.rng.random() < 0.1:
             return [v.random(self.rng) for v in self.variables]
-        if len(self.values[0]) == 1:
-            center = self.points[min(range(len(self.values)), key=lambda i: self.values[i][0])]
-        else:
-            center = self.points[self.rng.choice(self.front)]
+        # with one objective the non-dominated set holds the best point
+        center = self.points[self.rng.choice(self.front)]
         candidate = center
         for _ in range(20):
             candidate = [v.clamp(c + self.rng.gauss(0.0, self.sigma * v.span))
@@ -412,10 +410,7 @@ class Search(object):
                 self.sigma = self.sigma0
 
     def _improves(self, objectives):
-        if not self.values:
-            return True
-        if len(objectives) == 1:
-            return objectives[0] < min(v[0] for v in self.values)
+        """True when no point so far is as good or better (a new best for one objective)."""
         return not any(dominates(self.values[j], objectives) or self.values[j] == objectives
                        for j in self.front)
 
@@ -627,7 +622,15 @@ class RbfModel(object):
 
     def evaluate(self, point):
         s = self.scale(point)
-        return self.constant + sum(w * self.kernel(self.distance(s, n)) for w, n in zip(self.weights, self.nodes))
+        c2 = self.shape * self.shape
+        sqrt = math.sqrt
+        total = self.constant
+        for w, node in zip(self.weights, self.nodes):
+            d2 = c2
+            for a, b in zip(s, node):
+                d2 += (a - b) * (a - b)
+            total += w * sqrt(d2)
+        return total
 
 
 def run_model(options):
