@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Grasshopper.GUI;
 using Opossum.Example;
@@ -76,7 +77,9 @@ namespace Opossum.Tests
         {
             foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
             {
-                Messages.Add(string.Join(" ", form.Controls.Cast<Control>().Select(c => c.Text)));
+                // Mono's MessageBoxForm paints its text itself, keeping it in a private field.
+                var text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form);
+                Messages.Add(text as string ?? string.Join(" ", form.Controls.Cast<Control>().Select(c => c.Text)));
                 form.Close();
             }
         }
