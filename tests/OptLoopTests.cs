@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Opossum2_0_Proto_A;
 using Opossum2_0_Proto_A.Solvers;
 using Xunit;
@@ -27,10 +29,11 @@ namespace Opossum.Tests
         [Fact]
         public void TargetStopsInTheDirectionOfTheOptimization()
         {
-            Assert.Equal(new[] { false, false, true }, StopsAfter(false, 1, 5, 3, 0.5));
-            Assert.Equal(OptLoopResults.ResultType.TargetObjVal, OptProgress._resultType);
             // Maximizing: a first value below the target does not stop, reaching it does.
             Assert.Equal(new[] { false, false, true }, StopsAfter(true, 2, -3, 1, 2.5));
+            Assert.Equal(OptLoopResults.ResultType.TargetObjVal, OptProgress._resultType);
+            // Minimizing (last, so BolMaximize is left false): stops once the best is at or below the target.
+            Assert.Equal(new[] { false, false, true }, StopsAfter(false, 1, 5, 3, 0.5));
             Assert.Equal(OptLoopResults.ResultType.TargetObjVal, OptProgress._resultType);
         }
 
@@ -61,14 +64,14 @@ namespace Opossum.Tests
 
                 // What the window does with the worker, without its controls.
                 var done = false;
-                System.Exception error = null;
-                var ui = System.Threading.Thread.CurrentThread;
+                Exception error = null;
+                var ui = Thread.CurrentThread;
                 var onUi = true;
                 var worker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
                 worker.DoWork += OptLoop.RunOptimizationLoopMultiple;
                 worker.ProgressChanged += (s, e) =>
                 {
-                    onUi &= System.Threading.Thread.CurrentThread == ui;
+                    onUi &= Thread.CurrentThread == ui;
                     if (e.ProgressPercentage != 0) return;
                     component.GhInOut.NewSolution((IList<decimal>)e.UserState);
                     component.OptimizationWindow.GrasshopperStatus = OptimizationWindow.GrasshopperStates.RequestProcessed;

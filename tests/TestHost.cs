@@ -25,8 +25,9 @@ namespace Opossum.Tests
         /// <summary>
         /// Under Mono the test assembly's config is not what the settings read, so the settings
         /// that the example's App.config holds are set here: python3 runs the solver stand-in.
+        /// Set for every host, since a double-click calls Settings.Upgrade, which reloads them.
         /// </summary>
-        static TestHost()
+        private static void UseSolverStandIn()
         {
             const string script = "stubs/solver/mopossum.py";
             Opossum2_0_Proto_A.Properties.Settings.Default["pythonPath"] = "python3";
@@ -39,6 +40,7 @@ namespace Opossum.Tests
 
         public TestHost()
         {
+            UseSolverStandIn();
             var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "solver")))
                 dir = dir.Parent;

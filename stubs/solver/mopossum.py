@@ -46,19 +46,24 @@ Details of this stand-in:
   all vectors evaluated so far; for Hyper: all vectors sent). The value is
   exact (recursive slicing down to a 2-d sweep). It is 0 before the first
   evaluation.
-- --save_state_file FILE: after each evaluation the file is rewritten (JSON):
+- --save_state_file FILE: after each evaluation the file is rewritten (one
+  JSON object, written to FILE.tmp and then moved over FILE):
   {"format": "mopossum-stand-in-state", "version": 1, "algorithm": TOKEN,
    "variables": [{"kind": "int"|"real", "lower": L, "upper": U}, ...],
-   "points": [[x1, ..., xn], ...]   (real variable units),
-   "values": [f1, ...]}             (first objective value of each point)
+   "points": [[x1, ..., xn], ...],   (real variable units)
+   "values": [f1, ...]}              (first objective value of each point)
 - RBFOptModel: --stateFile NAME, --path FOLDER, --pointFile, --valueFile,
   optional --approximate (accepted; the model interpolates either way),
   --addNodes with --addPointsFile / --addValuesFile; file names are relative
   to --path. The model is a multiquadric RBF with a constant term, in
   coordinates scaled by the bounds; duplicate points are dropped (the last
-  value given for a point wins, so added nodes override the state file).
+  value given for a point wins, so added nodes override the state file). The
+  linear system is solved by Gaussian elimination with partial pivoting; its
+  solution is kept in "<state file>.rbf" and reused while the nodes and values
+  stay the same.
 """
 
+import hashlib
 import json
 import math
 import os
@@ -415,20 +420,42 @@ class Search(object):
                        for j in self.front)
 
 
-def save_state(path, token, variables, points, values):
-    state = {
-        "format": "mopossum-stand-in-state",
-        "version": 1,
-        "algorithm": token,
-        "variables": [{"kind": "int" if v.integer else "real", "lower": v.lower, "upper": v.upper}
-                      for v in variables],
-        "points": points,
-        "values": values,
-    }
-    temporary = path + ".tmp"
-    with open(temporary, "w") as handle:
-        json.dump(state, handle)
-    os.replace(temporary, path)
+class StateFile(object):
+    """The state file, rewritten whole after each evaluation. Each point and value is
+    serialized once, so a rewrite only joins the kept texts."""
+
+    def __init__(self, path, token, variables):
+        self.path = path
+        self.head = '{"format": "mopossum-stand-in-state", "version": 1, "algorithm": %s, "variables": %s, ' % (
+            json.dumps(token),
+            json.dumps([{"kind": "int" if v.integer else "real", "lower": v.lower, "upper": v.upper}
+                        for v in variables]))
+        self.points = []
+        self.values = []
+
+    def add(self, point, value):
+        self.points.append(json.dumps(list(point)))
+        self.values.append(json.dumps(value))
+        temporary = self.path + ".tmp"
+        with open(temporary, "w") as handle:
+            handle.write(self.head)
+            handle.write('"points": [' + ", ".join(self.points) + '], ')
+            handle.write('"values": [' + ", ".join(self.values) + ']}')
+        os.replace(temporary, self.path)
+
+
+def read_state(path):
+    """Returns (variables, points, values) from a state file."""
+    with open(path) as handle:
+        state = json.load(handle)
+    if state.get("format") != "mopossum-stand-in-state":
+        raise ValueError("not a state file of this program")
+    variables = [Variable(v["kind"] == "int", v["lower"], v["upper"]) for v in state["variables"]]
+    points = [[float(x) for x in p] for p in state["points"]]
+    values = [float(v) for v in state["values"]]
+    if len(points) != len(values):
+        raise ValueError("%d points but %d values" % (len(points), len(values)))
+    return variables, points, values
 
 
 def run_optimization(token, options):
@@ -462,12 +489,10 @@ def run_optimization(token, options):
     sigma = option_number(options, "initialSigma") if normalized else None
 
     state_text = option_text(options, "save_state_file")
-    state_path = fix_path(state_text) if state_text else None
-    state_warned = False
+    state = StateFile(fix_path(state_text), token, variables) if state_text else None
 
     search = Search(variables, rng, budget, initial, sigma)
     upper = None            # componentwise maximum of the objective vectors so far
-    first_values = []
 
     for _ in range(budget):
         point = search.propose()
@@ -501,15 +526,13 @@ def run_optimization(token, options):
             raise UsageError("The answers changed from %d to %d objective values." % (len(upper), len(objectives)))
         upper = objectives if upper is None else [max(a, b) for a, b in zip(upper, objectives)]
         search.tell(point, objectives)
-        first_values.append(objectives[0])
 
-        if state_path:
+        if state is not None:
             try:
-                save_state(state_path, token, variables, search.points, first_values)
+                state.add(point, objectives[0])
             except (OSError, ValueError) as error:
-                if not state_warned:
-                    sys.stderr.write("Could not save the state file %s: %s\n" % (state_path, error))
-                    state_warned = True
+                sys.stderr.write("Could not save the state file %s: %s\n" % (state.path, error))
+                state = None
     return 0
 
 
@@ -570,12 +593,12 @@ def solve_linear(matrix, rhs):
         a[col], a[pivot] = a[pivot], a[col]
         pivot_row = a[col]
         inverse = 1.0 / pivot_row[col]
+        tail = pivot_row[col:]
         for r in range(col + 1, n):
             row = a[r]
             factor = row[col] * inverse
             if factor != 0.0:
-                for c in range(col, n + 1):
-                    row[c] -= factor * pivot_row[c]
+                row[col:] = [x - factor * y for x, y in zip(row[col:], tail)]
     x = [0.0] * n
     for r in range(n - 1, -1, -1):
         row = a[r]
@@ -587,7 +610,7 @@ def solve_linear(matrix, rhs):
 class RbfModel(object):
     """Multiquadric RBF with a constant term, in coordinates scaled by the bounds."""
 
-    def __init__(self, variables, points, values):
+    def __init__(self, variables, points, values, cache_path=None):
         self.variables = variables
         nodes = {}
         for p, v in zip(points, values):
@@ -597,6 +620,9 @@ class RbfModel(object):
         m = len(self.nodes)
         if m == 0:
             raise UsageError("The model has no points.")
+        key = hashlib.sha256(json.dumps([self.nodes, node_values]).encode("utf-8")).hexdigest()
+        if cache_path and self._load(cache_path, key):
+            return
         nearest = []
         for i, a in enumerate(self.nodes):
             d = [self.distance(a, b) for j, b in enumerate(self.nodes) if j != i]
@@ -609,6 +635,33 @@ class RbfModel(object):
         solution = solve_linear(matrix, node_values + [0.0])
         self.weights = solution[:m]
         self.constant = solution[m]
+        if cache_path:
+            self._save(cache_path, key)
+
+    def _load(self, path, key):
+        """Takes the weights from the cache file when it was made for the same nodes and values."""
+        try:
+            with open(path) as handle:
+                cached = json.load(handle)
+            if cached.get("key") != key or len(cached["weights"]) != len(self.nodes):
+                return False
+            self.shape = float(cached["shape"])
+            self.weights = [float(w) for w in cached["weights"]]
+            self.constant = float(cached["constant"])
+            return True
+        except (OSError, ValueError, KeyError, TypeError, AttributeError):
+            return False
+
+    def _save(self, path, key):
+        """Keeps the solved weights beside the state file; the system costs O(points^3)."""
+        try:
+            temporary = path + ".tmp"
+            with open(temporary, "w") as handle:
+                json.dump({"key": key, "shape": self.shape, "weights": self.weights,
+                           "constant": self.constant}, handle)
+            os.replace(temporary, path)
+        except OSError:
+            pass
 
     def scale(self, point):
         return [0.0 if v.span == 0 else (x - v.lower) / v.span for v, x in zip(self.variables, point)]
@@ -645,15 +698,9 @@ def run_model(options):
     if not os.path.isfile(state_path):
         raise UsageError("State file not found: %s" % state_path)
     try:
-        with open(state_path) as handle:
-            state = json.load(handle)
-        variables = [Variable(v["kind"] == "int", v["lower"], v["upper"]) for v in state["variables"]]
-        points = [list(map(float, p)) for p in state["points"]]
-        values = [float(v) for v in state["values"]]
-    except (OSError, ValueError, KeyError, TypeError) as error:
+        variables, points, values = read_state(state_path)
+    except (OSError, ValueError, KeyError, TypeError, AttributeError) as error:
         raise UsageError("Cannot read the state file %s: %s" % (state_path, error))
-    if len(points) != len(values):
-        raise UsageError("The state file %s has %d points and %d values." % (state_path, len(points), len(values)))
 
     if option_bool(options, "addNodes"):
         add_points_name = option_text(options, "addPointsFile")
@@ -676,7 +723,7 @@ def run_model(options):
         if len(q) != dimension:
             raise UsageError("A point in the point file has %d values for %d variables." % (len(q), dimension))
 
-    model = RbfModel(variables, points, values)
+    model = RbfModel(variables, points, values, state_path + ".rbf")
     value_path = join_path(folder, value_name)
     try:
         with open(value_path, "w") as handle:
