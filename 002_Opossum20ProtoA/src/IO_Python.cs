@@ -21,14 +21,11 @@
 
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
 
 namespace Opossum2_0_Proto_A
 {
@@ -47,13 +44,6 @@ namespace Opossum2_0_Proto_A
         private const int ExitWaitMilliseconds = 10000;
 
         /// <summary>
-        /// How long to wait for the rest of the error stream once the program has ended.
-        /// </summary>
-        private const int ErrorDrainMilliseconds = 5000;
-
-        private static readonly object ErrorLock = new object();
-
-        /// <summary>
         /// The last run's error text: its stderr, or why it could not be started.
         /// </summary>
         private static string _errorMessage = "";
@@ -69,9 +59,6 @@ namespace Opossum2_0_Proto_A
         /// </summary>
         public static string PrepareVariableString(List<Variable> variables)
         {
-            if (variables == null)
-                return "";
-
             return string.Join(";", variables.Select(v =>
                 (v.Integer ? "int" : "real") + "," +
                 v.LowerB.ToString(CultureInfo.InvariantCulture) + "," +
@@ -96,59 +83,41 @@ namespace Opossum2_0_Proto_A
             string installFolder, bool normalized, List<Variable> variables)
         {
             var errors = new StringBuilder();
-            var errorsDone = new ManualResetEvent(false);
-            var process = StartProgram(cmd, installFolder, errors, errorsDone);
+            var process = StartProgram(cmd, installFolder, errors);
             if (process == null)
                 return false;
 
             Debug.WriteLine($"IO_Python RunPythonSolver objectives {objectiveN} normalized {normalized}");
-            string protocolError = null;
-            var evaluations = 0;
-
             try
             {
                 string line;
                 while ((line = process.StandardOutput.ReadLine()) != null)
                 {
-                    line = line.Trim();
-                    if (line.Length == 0)
-                        continue;
-
-                    List<decimal> values;
-                    if (!TryParseLine(line, out values))
+                    if (!TryParseLine(line, out var values))
                     {
                         // Not a candidate (a message from the program): it waits for no answer.
                         Debug.WriteLine("IO_Python RunPythonSolver skipped line: " + line);
                         continue;
                     }
-
                     if (normalized)
-                    {
-                        if (variables == null || values.Count != variables.Count)
-                        {
-                            protocolError = $"The solver program sent {values.Count} values for {(variables == null ? 0 : variables.Count)} variables: {line}";
-                            Debug.WriteLine("IO_Python RunPythonSolver " + protocolError);
-                            WriteAnswerLine(process, "nan");
-                            break;
-                        }
                         values = MapOntoBounds(values, variables);
-                    }
 
                     var objectives = evaluate(values);
-                    evaluations++;
-
-                    var stop = objectives == null || objectives.Count == 0 || objectives.Any(double.IsNaN);
-                    var answer = objectives == null || objectives.Count == 0 ? "nan" : FormatAnswer(objectives);
-                    if (!WriteAnswerLine(process, answer) || stop)
+                    process.StandardInput.WriteLine(string.Join(" ", objectives.Select(o =>
+                        double.IsNaN(o) ? "nan" : o.ToString("R", CultureInfo.InvariantCulture))));
+                    process.StandardInput.Flush();
+                    if (objectives.Any(double.IsNaN))
                         break;
                 }
             }
+            catch (IOException ex)
+            {
+                Debug.WriteLine("IO_Python: the solver program no longer reads: " + ex.Message);
+            }
             finally
             {
-                FinishProgram(process, errors, errorsDone, protocolError);
-                Debug.WriteLine($"IO_Python RunPythonSolver ended after {evaluations} evaluations");
+                FinishProgram(process, errors);
             }
-
             return true;
         }
 
@@ -158,10 +127,7 @@ namespace Opossum2_0_Proto_A
         /// </summary>
         public static string GetPythonErrorMessage()
         {
-            lock (ErrorLock)
-            {
-                return _errorMessage ?? "";
-            }
+            return _errorMessage;
         }
 
         /// <summary>
@@ -172,48 +138,27 @@ namespace Opossum2_0_Proto_A
         public static List<string> PythonExchangeMultiple(string method, IEnumerable<string> lines, string installFolder)
         {
             var errors = new StringBuilder();
-            var errorsDone = new ManualResetEvent(false);
-            var process = StartProgram(method, installFolder, errors, errorsDone);
+            var process = StartProgram(method, installFolder, errors);
             if (process == null)
                 return null;
 
-            var output = new List<string>();
+            string output;
             try
             {
-                // Read while writing, so a program that answers early cannot block on a full pipe.
-                var reader = process.StandardOutput;
-                var outputTask = Task.Run(() =>
-                {
-                    var result = new List<string>();
-                    string line;
-                    while ((line = reader.ReadLine()) != null)
-                    {
-                        line = line.Trim();
-                        if (line.Length > 0)
-                            result.Add(line);
-                    }
-                    return result;
-                });
-
-                if (lines != null)
-                {
-                    foreach (var line in lines)
-                    {
-                        if (!WriteAnswerLine(process, line))
-                            break;
-                    }
-                }
-                CloseInput(process);
-
-                output = outputTask.Result;
+                foreach (var line in lines)
+                    process.StandardInput.WriteLine(line);
+                process.StandardInput.Close();
+                output = process.StandardOutput.ReadToEnd();
             }
             finally
             {
-                FinishProgram(process, errors, errorsDone, null);
+                FinishProgram(process, errors);
             }
 
-            Debug.WriteLine($"IO_Python PythonExchangeMultiple {method} returned {output.Count} lines");
-            return output;
+            var reply = output.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(l => l.Trim()).Where(l => l.Length > 0).ToList();
+            Debug.WriteLine($"IO_Python PythonExchangeMultiple {method} returned {reply.Count} lines");
+            return reply;
         }
 
         /// <summary>
@@ -239,218 +184,97 @@ namespace Opossum2_0_Proto_A
 
         #region Private Methods
 
-        private static void SetErrorMessage(string message)
-        {
-            lock (ErrorLock)
-            {
-                _errorMessage = message ?? "";
-            }
-        }
-
         /// <summary>
-        /// Starts the program with redirected streams; stderr is collected into
-        /// <paramref name="errors"/> and <paramref name="errorsDone"/> is set at its end. Returns
-        /// null, with the error text set, when the program cannot be started.
+        /// Starts the program with redirected streams, stderr collected into
+        /// <paramref name="errors"/>. Returns null, with the error text set, when the program
+        /// cannot be started.
         /// </summary>
-        private static Process StartProgram(string cmd, string installFolder, StringBuilder errors, ManualResetEvent errorsDone)
+        private static Process StartProgram(string cmd, string installFolder, StringBuilder errors)
         {
-            SetErrorMessage("");
-
-            var arguments = (cmd ?? "").Replace("\r\n", " ").Replace('\n', ' ').Replace('\r', ' ').Trim();
-            string fileName;
-            if (Properties.Settings.Default.runPython)
+            _errorMessage = "";
+            var arguments = cmd.Replace("\r\n", " ").Replace('\n', ' ').Replace('\r', ' ').Trim();
+            var program = GetMopossumPath(installFolder).Trim('"');
+            if (!File.Exists(program))
             {
-                var script = GetMopossumPath(installFolder);
-                if (!ResolveFile(script, false, out var scriptPath))
-                {
-                    SetErrorMessage($"The solver program could not be started: {Unquote(script)} was not found.");
-                    return null;
-                }
-                fileName = GetPythonPath();
-                arguments = Quote(scriptPath) + " " + arguments;
-            }
-            else
-            {
-                fileName = GetMopossumPath(installFolder);
-            }
-
-            if (!ResolveFile(fileName, true, out var programPath))
-            {
-                SetErrorMessage($"The solver program could not be started: {Unquote(fileName)} was not found.");
+                _errorMessage = $"The solver program could not be started: {program} was not found.";
                 return null;
             }
-
-            Debug.WriteLine("IO_Python start: " + programPath + " " + arguments);
-
-            var startInfo = new ProcessStartInfo(programPath, arguments)
+            var fileName = program;
+            if (Properties.Settings.Default.runPython)
             {
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-                CreateNoWindow = true,
-                StandardOutputEncoding = new UTF8Encoding(false),
-                StandardErrorEncoding = new UTF8Encoding(false)
-            };
-            startInfo.EnvironmentVariables["PYTHONIOENCODING"] = "utf-8";
+                fileName = GetPythonPath();
+                arguments = "\"" + program + "\" " + arguments;
+            }
+            Debug.WriteLine("IO_Python start: " + fileName + " " + arguments);
 
-            var process = new Process { StartInfo = startInfo };
+            var process = new Process
+            {
+                StartInfo = new ProcessStartInfo(fileName, arguments)
+                {
+                    UseShellExecute = false,
+                    RedirectStandardInput = true,
+                    RedirectStandardOutput = true,
+                    RedirectStandardError = true,
+                    CreateNoWindow = true
+                }
+            };
             process.ErrorDataReceived += (sender, e) =>
             {
-                if (e.Data == null)
-                {
-                    errorsDone.Set();
-                    return;
-                }
-                lock (errors)
-                {
-                    errors.AppendLine(e.Data);
-                }
+                if (e.Data != null)
+                    lock (errors) errors.AppendLine(e.Data);
             };
-
             try
             {
-                if (!process.Start())
-                {
-                    SetErrorMessage($"The solver program could not be started: {programPath}");
-                    process.Dispose();
-                    return null;
-                }
+                process.Start();
             }
             catch (Exception ex)
             {
-                SetErrorMessage($"The solver program could not be started: {programPath}{Environment.NewLine}{ex.Message}");
+                _errorMessage = $"The solver program could not be started: {fileName}{Environment.NewLine}{ex.Message}";
                 Debug.WriteLine("IO_Python start failed: " + ex.Message);
                 process.Dispose();
                 return null;
             }
-
             process.BeginErrorReadLine();
             return process;
         }
 
         /// <summary>
         /// Closes the input, waits a bounded time for the program to end (killing it if it does
-        /// not), collects its stderr as the error text and disposes it.
+        /// not), keeps its stderr as the error text and disposes it.
         /// </summary>
-        private static void FinishProgram(Process process, StringBuilder errors, ManualResetEvent errorsDone, string protocolError)
-        {
-            CloseInput(process);
-
-            // Drain what the program still writes, so it cannot block on a full pipe.
-            var reader = process.StandardOutput;
-            Task.Run(() =>
-            {
-                try
-                {
-                    reader.ReadToEnd();
-                }
-                catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException || ex is InvalidOperationException)
-                {
-                }
-            });
-
-            if (!process.WaitForExit(ExitWaitMilliseconds))
-            {
-                Debug.WriteLine("IO_Python: the solver program did not end; killing it");
-                try
-                {
-                    process.Kill();
-                }
-                catch (Exception ex) when (ex is Win32Exception || ex is InvalidOperationException)
-                {
-                }
-                process.WaitForExit(ExitWaitMilliseconds);
-            }
-
-            errorsDone.WaitOne(ErrorDrainMilliseconds);
-
-            string errorText;
-            lock (errors)
-            {
-                errorText = errors.ToString().Trim();
-            }
-            if (!string.IsNullOrEmpty(protocolError))
-                errorText = string.IsNullOrEmpty(errorText) ? protocolError : protocolError + Environment.NewLine + errorText;
-            SetErrorMessage(errorText);
-
-            try
-            {
-                if (process.HasExited)
-                    Debug.WriteLine($"IO_Python: the solver program ended with exit code {process.ExitCode}");
-            }
-            catch (InvalidOperationException)
-            {
-            }
-            if (errorText.Length > 0)
-                Debug.WriteLine("IO_Python stderr: " + errorText);
-
-            // errorsDone is not disposed: a late end-of-stream event may still set it.
-            process.Dispose();
-        }
-
-        /// <summary>
-        /// Writes one line to the program; false when the program no longer reads.
-        /// </summary>
-        private static bool WriteAnswerLine(Process process, string line)
-        {
-            try
-            {
-                process.StandardInput.WriteLine(line);
-                process.StandardInput.Flush();
-                return true;
-            }
-            catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException || ex is InvalidOperationException)
-            {
-                Debug.WriteLine("IO_Python: the solver program no longer reads: " + ex.Message);
-                return false;
-            }
-        }
-
-        private static void CloseInput(Process process)
+        private static void FinishProgram(Process process, StringBuilder errors)
         {
             try
             {
                 process.StandardInput.Close();
             }
-            catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException || ex is InvalidOperationException)
+            catch (IOException)
             {
             }
+            if (!process.WaitForExit(ExitWaitMilliseconds))
+            {
+                Debug.WriteLine("IO_Python: the solver program did not end; killing it");
+                process.Kill();
+            }
+            // Without a timeout this also waits until the redirected stderr has been read.
+            process.WaitForExit();
+            lock (errors) _errorMessage = errors.ToString().Trim();
+            if (_errorMessage.Length > 0)
+                Debug.WriteLine("IO_Python stderr: " + _errorMessage);
+            process.Dispose();
         }
 
         /// <summary>
-        /// Parses one candidate line: invariant-culture numbers separated by spaces. Numbers
-        /// beyond the decimal range (or infinite) are clamped to it; NaN or text is no candidate.
+        /// Parses one candidate line: invariant-culture numbers separated by spaces.
         /// </summary>
-        private static bool TryParseLine(string line, out List<decimal> values)
+        private static bool TryParseLine(string line, out IList<decimal> values)
         {
             values = new List<decimal>();
             foreach (var token in line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                decimal value;
-                if (decimal.TryParse(token, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
-                {
-                    values.Add(value);
-                    continue;
-                }
-
-                double number;
-                var lower = token.ToLowerInvariant();
-                if (lower == "inf" || lower == "+inf" || lower == "infinity" || lower == "+infinity")
-                    number = double.PositiveInfinity;
-                else if (lower == "-inf" || lower == "-infinity")
-                    number = double.NegativeInfinity;
-                else if (!double.TryParse(token, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+                if (!decimal.TryParse(token, NumberStyles.Float, CultureInfo.InvariantCulture, out var value))
                     return false;
-
-                if (double.IsNaN(number))
-                    return false;
-                if (number >= (double)decimal.MaxValue)
-                    values.Add(decimal.MaxValue);
-                else if (number <= (double)decimal.MinValue)
-                    values.Add(decimal.MinValue);
-                else
-                    values.Add((decimal)number);
+                values.Add(value);
             }
             return values.Count > 0;
         }
@@ -459,78 +283,13 @@ namespace Opossum2_0_Proto_A
         /// Maps values in [0,1] (clamped) onto the bounds: lower + v * (upper - lower), rounded
         /// for integer variables.
         /// </summary>
-        private static List<decimal> MapOntoBounds(IList<decimal> values, IList<Variable> variables)
+        private static IList<decimal> MapOntoBounds(IList<decimal> values, IList<Variable> variables)
         {
-            var mapped = new List<decimal>(values.Count);
-            for (var i = 0; i < values.Count; i++)
+            return values.Select((v, i) =>
             {
-                var variable = variables[i];
-                var v = Math.Min(Math.Max(values[i], 0m), 1m);
-                var value = variable.LowerB + v * (variable.UpperB - variable.LowerB);
-                if (variable.Integer)
-                {
-                    value = Math.Round(value, MidpointRounding.AwayFromZero);
-                    value = Math.Min(Math.Max(value, Math.Ceiling(variable.LowerB)), Math.Floor(variable.UpperB));
-                }
-                mapped.Add(value);
-            }
-            return mapped;
-        }
-
-        /// <summary>
-        /// One answer line: invariant "R" numbers separated by spaces, NaN as "nan".
-        /// </summary>
-        private static string FormatAnswer(IList<double> values)
-        {
-            return string.Join(" ", values.Select(value =>
-            {
-                if (double.IsNaN(value))
-                    return "nan";
-                if (double.IsPositiveInfinity(value))
-                    return "inf";
-                if (double.IsNegativeInfinity(value))
-                    return "-inf";
-                return value.ToString("R", CultureInfo.InvariantCulture);
-            }));
-        }
-
-        /// <summary>
-        /// Finds the file to start. A bare command name (no folder) is left to the system's
-        /// search path when <paramref name="allowCommand"/> is true. Where '/' is the separator,
-        /// a path written with '\' is also tried with '/'.
-        /// </summary>
-        private static bool ResolveFile(string path, bool allowCommand, out string resolved)
-        {
-            resolved = Unquote(path);
-            if (string.IsNullOrEmpty(resolved))
-                return false;
-
-            var hasFolder = resolved.IndexOf('\\') >= 0 || resolved.IndexOf('/') >= 0;
-            if (!hasFolder && allowCommand)
-                return true;
-            if (File.Exists(resolved))
-                return true;
-
-            if (Path.DirectorySeparatorChar == '/' && resolved.IndexOf('\\') >= 0)
-            {
-                var converted = resolved.Replace('\\', '/');
-                if (File.Exists(converted))
-                {
-                    resolved = converted;
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        private static string Unquote(string path)
-        {
-            return (path ?? "").Trim().Trim('"').Trim();
-        }
-
-        private static string Quote(string path)
-        {
-            return path.IndexOf(' ') >= 0 ? "\"" + path + "\"" : path;
+                var value = variables[i].LowerB + Math.Min(Math.Max(v, 0m), 1m) * (variables[i].UpperB - variables[i].LowerB);
+                return variables[i].Integer ? Math.Round(value, MidpointRounding.AwayFromZero) : value;
+            }).ToList();
         }
 
         #endregion Private Methods

@@ -47,7 +47,7 @@ Details of this stand-in:
   exact (recursive slicing down to a 2-d sweep). It is 0 before the first
   evaluation.
 - --save_state_file FILE: after each evaluation the file is rewritten (one
-  JSON object, written to FILE.tmp and then moved over FILE):
+  JSON object):
   {"format": "mopossum-stand-in-state", "version": 1, "algorithm": TOKEN,
    "variables": [{"kind": "int"|"real", "lower": L, "upper": U}, ...],
    "points": [[x1, ..., xn], ...],   (real variable units)
@@ -58,12 +58,9 @@ Details of this stand-in:
   to --path. The model is a multiquadric RBF with a constant term, in
   coordinates scaled by the bounds; duplicate points are dropped (the last
   value given for a point wins, so added nodes override the state file). The
-  linear system is solved by Gaussian elimination with partial pivoting; its
-  solution is kept in "<state file>.rbf" and reused while the nodes and values
-  stay the same.
+  linear system is solved by Gaussian elimination with partial pivoting.
 """
 
-import hashlib
 import json
 import math
 import os
@@ -421,27 +418,20 @@ class Search(object):
 
 
 class StateFile(object):
-    """The state file, rewritten whole after each evaluation. Each point and value is
-    serialized once, so a rewrite only joins the kept texts."""
+    """The state file, rewritten whole after each evaluation."""
 
     def __init__(self, path, token, variables):
         self.path = path
-        self.head = '{"format": "mopossum-stand-in-state", "version": 1, "algorithm": %s, "variables": %s, ' % (
-            json.dumps(token),
-            json.dumps([{"kind": "int" if v.integer else "real", "lower": v.lower, "upper": v.upper}
-                        for v in variables]))
-        self.points = []
-        self.values = []
+        self.state = {"format": "mopossum-stand-in-state", "version": 1, "algorithm": token,
+                      "variables": [{"kind": "int" if v.integer else "real", "lower": v.lower, "upper": v.upper}
+                                    for v in variables],
+                      "points": [], "values": []}
 
     def add(self, point, value):
-        self.points.append(json.dumps(list(point)))
-        self.values.append(json.dumps(value))
-        temporary = self.path + ".tmp"
-        with open(temporary, "w") as handle:
-            handle.write(self.head)
-            handle.write('"points": [' + ", ".join(self.points) + '], ')
-            handle.write('"values": [' + ", ".join(self.values) + ']}')
-        os.replace(temporary, self.path)
+        self.state["points"].append(list(point))
+        self.state["values"].append(value)
+        with open(self.path, "w") as handle:
+            json.dump(self.state, handle)
 
 
 def read_state(path):
@@ -610,7 +600,7 @@ def solve_linear(matrix, rhs):
 class RbfModel(object):
     """Multiquadric RBF with a constant term, in coordinates scaled by the bounds."""
 
-    def __init__(self, variables, points, values, cache_path=None):
+    def __init__(self, variables, points, values):
         self.variables = variables
         nodes = {}
         for p, v in zip(points, values):
@@ -620,9 +610,6 @@ class RbfModel(object):
         m = len(self.nodes)
         if m == 0:
             raise UsageError("The model has no points.")
-        key = hashlib.sha256(json.dumps([self.nodes, node_values]).encode("utf-8")).hexdigest()
-        if cache_path and self._load(cache_path, key):
-            return
         nearest = []
         for i, a in enumerate(self.nodes):
             d = [self.distance(a, b) for j, b in enumerate(self.nodes) if j != i]
@@ -635,33 +622,6 @@ class RbfModel(object):
         solution = solve_linear(matrix, node_values + [0.0])
         self.weights = solution[:m]
         self.constant = solution[m]
-        if cache_path:
-            self._save(cache_path, key)
-
-    def _load(self, path, key):
-        """Takes the weights from the cache file when it was made for the same nodes and values."""
-        try:
-            with open(path) as handle:
-                cached = json.load(handle)
-            if cached.get("key") != key or len(cached["weights"]) != len(self.nodes):
-                return False
-            self.shape = float(cached["shape"])
-            self.weights = [float(w) for w in cached["weights"]]
-            self.constant = float(cached["constant"])
-            return True
-        except (OSError, ValueError, KeyError, TypeError, AttributeError):
-            return False
-
-    def _save(self, path, key):
-        """Keeps the solved weights beside the state file; the system costs O(points^3)."""
-        try:
-            temporary = path + ".tmp"
-            with open(temporary, "w") as handle:
-                json.dump({"key": key, "shape": self.shape, "weights": self.weights,
-                           "constant": self.constant}, handle)
-            os.replace(temporary, path)
-        except OSError:
-            pass
 
     def scale(self, point):
         return [0.0 if v.span == 0 else (x - v.lower) / v.span for v, x in zip(self.variables, point)]
@@ -723,7 +683,7 @@ def run_model(options):
         if len(q) != dimension:
             raise UsageError("A point in the point file has %d values for %d variables." % (len(q), dimension))
 
-    model = RbfModel(variables, points, values, state_path + ".rbf")
+    model = RbfModel(variables, points, values)
     value_path = join_path(folder, value_name)
     try:
         with open(value_path, "w") as handle:
