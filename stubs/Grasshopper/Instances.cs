@@ -40,12 +40,8 @@ namespace Grasshopper
             { "GH_Rewire", System.Windows.Forms.Cursors.SizeAll }
         };
 
-        /// <summary>The name of the cursor last attached.</summary>
-        public string AttachedCursor { get; private set; }
-
         public void AttachCursor(Control control, string name)
         {
-            AttachedCursor = name;
             control.Cursor = Cursors.TryGetValue(name, out var cursor) ? cursor : System.Windows.Forms.Cursors.Default;
         }
     }

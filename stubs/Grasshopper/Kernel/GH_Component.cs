@@ -43,7 +43,6 @@ namespace Grasshopper.Kernel
             param.Name = name;
             param.NickName = nickname;
             param.Description = description;
-            param.Access = access;
             param.Owner = _owner;
             _list.Add(param);
             return _list.Count - 1;

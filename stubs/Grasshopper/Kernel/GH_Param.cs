@@ -14,7 +14,6 @@ namespace Grasshopper.Kernel
     {
         List<IGH_Param> Sources { get; }
         IGH_Structure VolatileData { get; }
-        GH_ParamAccess Access { get; set; }
         void AddSource(IGH_Param source);
         void RemoveAllSources();
     }
@@ -34,7 +33,6 @@ namespace Grasshopper.Kernel
 
         public List<IGH_Param> Sources { get; } = new List<IGH_Param>();
         public IGH_Structure VolatileData => _data;
-        public GH_ParamAccess Access { get; set; }
 
         /// <summary>The component this parameter belongs to, or null for a floating one.</summary>
         public IGH_Component Owner { get; internal set; }

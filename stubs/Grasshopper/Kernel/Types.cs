@@ -39,15 +39,12 @@ namespace Grasshopper.Kernel.Data
     public interface IGH_Structure
     {
         IEnumerable<Types.IGH_Goo> AllData(bool skipNulls);
-        int DataCount { get; }
     }
 
     /// <summary>A flat list of items (the host's trees are not needed here).</summary>
     public class GH_Structure : IGH_Structure
     {
         private readonly List<Types.IGH_Goo> _items = new List<Types.IGH_Goo>();
-
-        public int DataCount => _items.Count;
 
         public IEnumerable<Types.IGH_Goo> AllData(bool skipNulls) => skipNulls ? _items.Where(i => i != null).ToList() : _items.ToList();
 

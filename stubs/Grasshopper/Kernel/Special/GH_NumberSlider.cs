@@ -19,8 +19,6 @@ namespace Grasshopper.Kernel.Special
 
         public GH_SliderBase Slider { get; } = new GH_SliderBase();
 
-        public decimal CurrentValue => Slider.Value;
-
         public override string DisplayText => $"{ImpliedNickName} {Slider.Value.ToString(CultureInfo.InvariantCulture)}";
 
         /// <summary>Sets the value; the document recomputes on its next solution.</summary>

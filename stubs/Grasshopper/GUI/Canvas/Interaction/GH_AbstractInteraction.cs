@@ -18,13 +18,9 @@ namespace Grasshopper.GUI.Canvas.Interaction
         protected GH_AbstractInteraction(GH_Canvas canvas, GH_CanvasMouseEvent mouseEvent)
         {
             Canvas = canvas;
-            StartPoint = mouseEvent.CanvasLocation;
         }
 
         public GH_Canvas Canvas { get; }
-
-        /// <summary>Where the mouse went down, in canvas coordinates.</summary>
-        public PointF StartPoint { get; }
 
         public virtual GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Handled;
         public virtual GH_ObjectResponse RespondToMouseMove(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Handled;
