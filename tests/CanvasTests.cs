@@ -110,8 +110,13 @@ namespace Opossum.Tests
                 var expected = host.Example.Sliders.Select(s => s.InstanceGuid).Concat(new[] { pool.InstanceGuid });
                 Assert.Equal(expected, component.VariableGuids);
 
+                // A linked object that was deleted from the document is left out of the menu.
+                component.VariableGuids.Add(Guid.NewGuid());
                 ClickVariablesMenuItem(host, Resources.OpossumAttribs_ToolStripVariableMenuItem4_Text);
                 Assert.Empty(component.VariableGuids);
+                // Once the menu has closed, a right-button release is no longer swallowed.
+                var attributes = Attributes(host);
+                Assert.Equal(GH_ObjectResponse.Ignore, attributes.RespondToMouseUp(host.Editor.Canvas, At(Center(attributes.VariablesBox), MouseButtons.Right)));
                 Assert.Equal(new[] { Resources.OpossumComponent_UndoEvents_SetVariable, Resources.OpossumComponent_UndoEvents_RemoveVariable },
                     host.Example.Document.UndoNames);
             }

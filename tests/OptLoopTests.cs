@@ -29,12 +29,30 @@ namespace Opossum.Tests
         [Fact]
         public void TargetStopsInTheDirectionOfTheOptimization()
         {
-            // Maximizing: a first value below the target does not stop, reaching it does.
-            Assert.Equal(new[] { false, false, true }, StopsAfter(true, 2, -3, 1, 2.5));
-            Assert.Equal(OptLoopResults.ResultType.TargetObjVal, OptProgress._resultType);
-            // Minimizing (last, so BolMaximize is left false): stops once the best is at or below the target.
-            Assert.Equal(new[] { false, false, true }, StopsAfter(false, 1, 5, 3, 0.5));
-            Assert.Equal(OptLoopResults.ResultType.TargetObjVal, OptProgress._resultType);
+            using (var host = new TestHost())
+            {
+                // EndLoop asks the loop's component whether it has several objectives.
+                host.Example.Optimizer.SetupGhIO();
+                OptLoop._component = host.Example.Optimizer;
+                // Maximizing: a first value below the target does not stop, reaching it does.
+                Assert.Equal(new[] { false, false, true }, StopsAfter(true, 2, -3, 1, 2.5));
+                Assert.Equal(OptLoopResults.ResultType.TargetObjVal, OptProgress._resultType);
+                // Minimizing (last, so BolMaximize is left false): stops once the best is at or below the target.
+                Assert.Equal(new[] { false, false, true }, StopsAfter(false, 1, 5, 3, 0.5));
+                Assert.Equal(OptLoopResults.ResultType.TargetObjVal, OptProgress._resultType);
+            }
+        }
+
+        [Fact]
+        public void FirstEvaluationStaysBestWithItsParametersAndObjectives()
+        {
+            OptProgress.Reset();
+            OptProgress.UpdatedBestValue(1, new List<decimal> { 0.5m }, new List<double> { 1 }, false);
+            OptProgress.UpdatedBestValue(3, new List<decimal> { 2m }, new List<double> { 3 }, false);
+            var result = OptProgress.GetResult();
+            Assert.Equal(1, result.Value);
+            Assert.Equal(new[] { 0.5m }, result.Parameters);
+            Assert.Equal(new[] { 1.0 }, result.Objectives);
         }
 
         [Fact]

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using GH_IO.Serialization;
 using Opossum2_0_Proto_A;
 using Xunit;
@@ -46,6 +48,25 @@ namespace Opossum.Tests
                 });
                 Assert.Equal(1, read.NumberOfObjectives);
                 Assert.False(read.IsHypervolumeDisplayed);
+            }
+        }
+
+        [Fact]
+        public void PointsSurviveWriteAndReadUnderADecimalCommaCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                using (var host = new TestHost())
+                    WriteAndRead(host, new Dictionary<IList<decimal>, IList<double>>
+                    {
+                        { new List<decimal> { 1.5m, -2.25m, 3m }, new List<double> { 0.25 } },
+                    });
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
             }
         }
 

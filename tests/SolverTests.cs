@@ -28,7 +28,7 @@ namespace Opossum.Tests
         /// BackgroundWorker whose progress 0 sets the sliders, recomputes and releases the worker.
         /// With <paramref name="multi"/> the second output f2 is linked as well.
         /// </summary>
-        internal static void Run(TestHost host, string preset, bool multi, int limit, bool maximize = false)
+        internal static void Run(TestHost host, string preset, bool multi, int limit, bool maximize = false, double? target = null)
         {
             var component = host.Example.Optimizer;
             var f2 = host.Example.Objectives.Params.Output[1].InstanceGuid;
@@ -47,7 +47,8 @@ namespace Opossum.Tests
             OptLoop.MaxIterMax = limit;
             OptLoop.BolMaxIterNoProgress = false;
             OptLoop.BolMaxDuration = false;
-            OptLoop.BolTargetObjVal = false;
+            OptLoop.BolTargetObjVal = target.HasValue;
+            OptLoop.TargetObjVal = target ?? 0;
             OptLoop.BolRuns = false;
             OptLoop.Runs = 1;
             OptLoop.BolLog = false;
@@ -135,6 +136,10 @@ namespace Opossum.Tests
                     Run(host, preset, true, 6);
                     AssertPoints(host.Example.Optimizer, preset, 6, 2);
                 }
+                // Minimizing two objectives, the target is a hypervolume still to be reached, so the
+                // first evaluation (hypervolume 0) does not stop the run.
+                Run(host, MultiPresets[1], true, 6, target: 1e9);
+                AssertPoints(host.Example.Optimizer, MultiPresets[1], 6, 2);
             }
         }
 
@@ -166,6 +171,44 @@ namespace Opossum.Tests
                     Assert.Equal(evaluated[i].Key.Select(v => (double)v), points[i], new DoubleComparer(1e-9));
                 }
                 Assert.Contains(received, v => v < 0);
+            }
+        }
+
+        [Fact]
+        public void RBFOptTakesItsLimitsFromTheSettings()
+        {
+            using (var host = new TestHost())
+            {
+                var component = host.Example.Optimizer;
+                component.SetupGhIO();
+                var io = component.GhInOut;
+                var solver = new RBFOpt();
+                var evaluations = 0;
+                Func<IList<decimal>, IList<double>> evaluate = p => new List<double> { ++evaluations > 50 ? double.NaN : (double)p[0] };
+                Func<string, bool> run = expert =>
+                {
+                    evaluations = 0;
+                    OptLoop.BolUseExpertSettings = expert != null;
+                    OptLoop.ExpertSettings = expert ?? solver.GetDefaultCommandLineParameters();
+                    OptLoop.BolMaxIter = true;
+                    OptLoop.MaxIterMax = 3;
+                    OptLoop.BolTargetObjVal = false;
+                    return solver.RunSolver(io.Variables, evaluate, SinglePresets[0], io.ComponentFolder, io.DocumentPath, io);
+                };
+
+                // Without expert settings the iteration limit reaches the program, which stops by itself.
+                Assert.True(run(null));
+                Assert.Equal(3, evaluations);
+
+                // Expert settings: max_iterations even after another number, and a signed fractional target.
+                var newLine = Environment.NewLine;
+                Assert.True(run($"--max_evaluations 50{newLine}--max_iterations 4{newLine}--target_objval -2.5"));
+                Assert.Equal(4, OptLoop.MaxIter);
+                Assert.True(OptLoop.BolTargetObjVal);
+                Assert.Equal(-2.5, OptLoop.TargetObjVal);
+                // Without max_iterations the limit stays at MaxIterMax.
+                Assert.True(run("--do_local_search True"));
+                Assert.Equal(3, OptLoop.MaxIter);
             }
         }
 

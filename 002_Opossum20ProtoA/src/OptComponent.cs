@@ -481,7 +481,7 @@ namespace Opossum2_0_Proto_A
                                 }
                                 //Debugging
 
-                                joinedPointKey = string.Join(",", Points.ElementAt(pointsCounter).Key);
+                                joinedPointKey = string.Join(",", Points.ElementAt(pointsCounter).Key.Select(v => v.ToString(CultureInfo.InvariantCulture)));
                                 Debug.WriteLine("PJ joinedPointKey " + joinedPointKey);
 
                                 opossumData.SetString(ParameterListLabel, pointsCounter, joinedPointKey);
@@ -558,7 +558,7 @@ namespace Opossum2_0_Proto_A
                                 }
                                 //Debugging
 
-                                joinedPointKey = string.Join(",", Points.ElementAt(pointsCounter).Key);
+                                joinedPointKey = string.Join(",", Points.ElementAt(pointsCounter).Key.Select(v => v.ToString(CultureInfo.InvariantCulture)));
                                 Debug.WriteLine("PJ joinedPointKey " + joinedPointKey);
 
                                 opossumData.SetString(ParameterListLabel, pointsCounter, joinedPointKey);
@@ -775,18 +775,13 @@ namespace Opossum2_0_Proto_A
                             try
                             {
                                 parameterString = opossumData.GetString(ParameterListLabel, pointsCounter);
-                                // Values are joined with "," when written, and string.Join uses
-                                // the current culture. A culture with a decimal comma would split
-                                // one number into two pieces, or fail to convert them.
+                                // Values are written in the invariant culture and joined with
+                                // ",", so no decimal comma can split one number into two.
                                 parameterStringArray = parameterString.Split(',');
 
                                 for (int xCounter = 0; xCounter < parameterStringArray.Count(); xCounter++)
                                 {
-                                    // Convert.ToDecimal parses with the current culture. This
-                                    // matches the invariant-culture write only if the thread
-                                    // culture was set, for example by opening the optimization
-                                    // window first.
-                                    tempParameterList.Add(Convert.ToDecimal(parameterStringArray[xCounter]));
+                                    tempParameterList.Add(Convert.ToDecimal(parameterStringArray[xCounter], CultureInfo.InvariantCulture));
                                 }
                             }
                             catch (Exception ex)
@@ -865,7 +860,7 @@ namespace Opossum2_0_Proto_A
 
                                 for (int xCounter = 0; xCounter < parameterStringArray.Count(); xCounter++)
                                 {
-                                    tempParameterList.Add(Convert.ToDecimal(parameterStringArray[xCounter]));
+                                    tempParameterList.Add(Convert.ToDecimal(parameterStringArray[xCounter], CultureInfo.InvariantCulture));
                                 }
                             }
                             catch (Exception ex)

@@ -1399,8 +1399,9 @@ namespace Opossum2_0_Proto_A
                         if (docObj == null)
                         {
                             // A nested id, such as a simulator's, is not found among top-level
-                            // objects, so the fallback resolves it through its attributes.
-                            docObj = doc.FindAttribute(t).DocObject;
+                            // objects, so the fallback resolves it through its attributes; an
+                            // object deleted from the document is found by neither and skipped.
+                            docObj = doc.FindAttribute(t)?.DocObject;
                         }
 
                         if (docObj != null)

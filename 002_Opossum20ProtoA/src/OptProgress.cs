@@ -27,13 +27,15 @@ namespace Opossum2_0_Proto_A
             _iterationsCurrentBest++;
         }
 
-        // NB value will be NEGATED if bolMaximize
+        // value keeps the model's sign (bolMaximize: larger is better)
         // objective values, not negated, also passed
         public static void UpdatedBestValue(double objective, IList<decimal> parameters, IList<double> objectives, bool bolMaximize)
         {
             if (_bestValues.Count == 0)
             {
                 _bestValues.Add(objective);
+                _bestParams = parameters;
+                _bestObjectives = objectives;
                 return;
             }
 
@@ -133,8 +135,9 @@ namespace Opossum2_0_Proto_A
                 return true;
             }
 
-            // target objective, reached from below when maximizing (best values keep the model's sign)
-            if (bolTargetObjValue && (OptLoop.BolMaximize ? _bestValue >= targetObjValue : _bestValue <= targetObjValue))
+            // target objective, reached from below when maximizing or for the hypervolume of several
+            // objectives (best values keep the model's sign)
+            if (bolTargetObjValue && (OptLoop.BolMaximize || OptLoop._component.GhInOut.IsMultiObjective ? _bestValue >= targetObjValue : _bestValue <= targetObjValue))
             {
                 _resultType = OptLoopResults.ResultType.TargetObjVal;
                 Debug.WriteLine("Optimization stopped: Target Objective reached");

@@ -70,12 +70,14 @@ namespace Opossum2_0_Proto_A
 
             if (OptLoop.BolUseExpertSettings)
             {
-                // int.Parse throws FormatException when no number is matched in the settings text.
-                evaluationsLimit = int.Parse(Regex.Match(opossumSettings, @"(?<=[\-\-max_interations] )\d+").Value);
+                // Without a --max_iterations number in the settings text the limit stays MaxIterMax.
+                var maxIterations = Regex.Match(opossumSettings, @"(?<=--max_iterations )\d+");
+                if (maxIterations.Success)
+                    evaluationsLimit = int.Parse(maxIterations.Value);
             }
             if (OptLoop.BolMaxIter & !OptLoop.BolUseExpertSettings)
             {
-                Regex.Replace(opossumSettings, @"(?<=[\-\-max_interations] )\d+", evaluationsValue.ToString());
+                opossumSettings = Regex.Replace(opossumSettings, @"(?<=--max_iterations )\d+", evaluationsValue.ToString());
             }
             // Always turns on the loop's iteration stop and overwrites MaxIter; these shared
             // values persist after the run.
@@ -86,7 +88,7 @@ namespace Opossum2_0_Proto_A
                 OptLoop.BolTargetObjVal = true;
                 // Parsed on the worker thread, where the culture is invariant, so "." is the
                 // decimal separator.
-                OptLoop.TargetObjVal = double.Parse(Regex.Match(opossumSettings, @"(?<=[\-\-target_objval] )\d+").Value);
+                OptLoop.TargetObjVal = double.Parse(Regex.Match(opossumSettings, @"(?<=--target_objval )[-+]?\d*\.?\d+").Value);
             }
 
             Debug.WriteLine("MZ RBFOpt opossumSettings -> " + opossumSettings);
@@ -95,7 +97,7 @@ namespace Opossum2_0_Proto_A
             if (OptLoop.BolMaxIter & !OptLoop.BolUseExpertSettings)
             {
                 var evaluationsReplace = OptLoop.MaxIter;
-                Regex.Replace(opossumSettings, @"(?<=[\-\-max_interations] )\d+", evaluationsReplace.ToString());
+                opossumSettings = Regex.Replace(opossumSettings, @"(?<=--max_iterations )\d+", evaluationsReplace.ToString());
             }
             Debug.WriteLine("MZ RBFOpt opossumSettings -> " + opossumSettings);
 
