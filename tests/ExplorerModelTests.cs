@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using GH_IO.Serialization;
+using Grasshopper.Kernel.Geometry;
 using Opossum2_0_Proto_A;
 using Opossum2_0_Proto_B;
 using Xunit;
@@ -28,15 +30,16 @@ namespace Opossum.Tests
             {
                 var component = host.Example.Optimizer;
                 Func<decimal[], double> f = p => (double)(p[0] + 10 * p[1] + 100 * p[2]);
+                // The last two duplicates follow each other.
                 var keys = new[]
                 {
                     new decimal[] { 1, 2, 3 }, new decimal[] { -1.5m, 0.25m, 4 },
-                    new decimal[] { 1, 2, 3 }, new decimal[] { 4, -4, 10 }
+                    new decimal[] { 1, 2, 3 }, new decimal[] { 1, 2, 3 }, new decimal[] { 4, -4, 10 }
                 };
                 component.Points = keys.Select(k => new KeyValuePair<IList<decimal>, IList<double>>(
                     k.ToList(), new List<double> { f(k) })).ToList();
                 UpdateModel(component);
-                Assert.Equal(4, component.PointsCount);
+                Assert.Equal(5, component.PointsCount);
 
                 var model = new OptComponentModel(component);
                 Assert.True(model.GetModel());
@@ -48,6 +51,41 @@ namespace Opossum.Tests
                 Assert.Equal(new double[] { 4, -4, 10 }, model.Points[2]);
                 Assert.Equal(new double[] { -5, -5, 0 }, model.LowerBounds);
                 Assert.Equal(new double[] { 5, 5, 10 }, model.UpperBounds);
+            }
+        }
+
+        [Fact]
+        public void BoundsOfEqualValuesAreThatValue()
+        {
+            foreach (var type in new[] { OptimizationType.Minimize, OptimizationType.Maximize })
+                foreach (var values in new[] { new List<double> { 2.5 }, new List<double> { 2.5, 2.5, 2.5 } })
+                {
+                    Utilities.GetBounds(values, type, out var min, out var max);
+                    Assert.Equal(2.5, min);
+                    Assert.Equal(2.5, max);
+                }
+        }
+
+        [Fact]
+        public void RadialMappingFlipsInsideItsPixelArea()
+        {
+            using (var host = new TestHost())
+            {
+                var component = host.Example.Optimizer;
+                component.Points = new[] { new decimal[] { -5, 0, 0 }, new decimal[] { 5, 5, 10 }, new decimal[] { 0, -5, 4 } }
+                    .Select(k => new KeyValuePair<IList<decimal>, IList<double>>(k.ToList(), new List<double> { 1 })).ToList();
+                UpdateModel(component);
+                var model = new RbfOptModel(component.GhInOut.ComponentFolder, component.GhInOut.DocumentPath, GrasshopperInOut.ModelName);
+                Assert.True(model.GetRbfOptCompModel(component));
+
+                // The same area 100 pixels lower puts every point 100 pixels lower.
+                var top = new RadialMapping(false, model, new Node2(0, 0), new Node2(400, 400), true).MapPoints(model.Points);
+                var lower = new RadialMapping(false, model, new Node2(0, 100), new Node2(400, 500), true).MapPoints(model.Points);
+                for (int i = 0; i < top.Length; i++)
+                {
+                    Assert.Equal(top[i].x, lower[i].x, 9);
+                    Assert.Equal(top[i].y + 100, lower[i].y, 9);
+                }
             }
         }
 
@@ -77,6 +115,16 @@ namespace Opossum.Tests
                     Assert.Equal(evaluated[i].Value[0], saved[i], 9);
                     Assert.Equal(saved[i], values[i], 6);
                 }
+
+                // A failed model run (a point with a value too few, then no saved state) gives no
+                // values, not those of the previous run.
+                var failed = model.GetRbfOptNewValues(new[] { new double[] { 0, 0 } });
+                Assert.True(double.IsNaN(Assert.Single(failed)));
+                File.Delete(Path.Combine(host.Folder, GrasshopperInOut.ModelName));
+                host.PumpUntil(() => (failed = model.GetRbfOptNewValues(model.Points.Take(2))) != null);
+                Assert.Equal(2, failed.Length);
+                Assert.All(failed, v => Assert.True(double.IsNaN(v)));
+                Assert.Contains(host.Messages, m => m.Contains("RBFOpt Model not found"));
             }
         }
     }

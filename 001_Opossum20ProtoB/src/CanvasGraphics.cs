@@ -292,10 +292,10 @@ namespace Opossum2_0_Proto_B
             // A null color draws nothing and leaves the previous dot lists untouched.
             if (color == null) return;
 
-            // Only dots and ellipses are cleared. The drag controls keep accumulating across
-            // calls.
+            // The dots of the previous call, with their ellipses and drag controls, are let go.
             _radialPlotDots.Clear();
             _radialPlotEllipses.Clear();
+            _radialPlotControls.Clear();
 
             Debug.WriteLine("PJ DrawRadialPlotGraphics " + parameters.Count);
 
@@ -519,6 +519,7 @@ namespace Opossum2_0_Proto_B
                 Y2 = end.Y,
                 Stroke = new SolidColorBrush(Colors.White),
                 StrokeThickness = 0.5,
+                StrokeDashArray = new DoubleCollection { 4, 4 },
                 StrokeDashOffset = 0.5,
             };
             Canvas.Children.Add(axis);
@@ -678,8 +679,8 @@ namespace Opossum2_0_Proto_B
             // Maps the sampled value into the scale's pixel height, with the top clamped at 0. For
             // example, with min 0, max 10, height 200 and value 7.5, the offset is 200 - 0.75*200
             // = 50. Values below min give offsets greater than height with no clamp. When Max
-            // equals Min, the division is by zero.
-            var mappedYvalue = Math.Max(height - (currentValueSampled - scale.Min) / (scale.Max - scale.Min) * height, 0);
+            // equals Min, the value is placed at the bottom, as for min.
+            var mappedYvalue = Math.Max(height - (scale.Max > scale.Min ? (currentValueSampled - scale.Min) / (scale.Max - scale.Min) : 0) * height, 0);
             var mappedBottomLeftCorner = new Node2(topLeftCorner.x, topLeftCorner.y + mappedYvalue);
             if (canvasPixels[(int)currentCrossPos.Y, (int)currentCrossPos.X].Color != null)
                 DrawScalePointer(mappedBottomLeftCorner, width, 2, currentValueSampled);
@@ -689,7 +690,7 @@ namespace Opossum2_0_Proto_B
             //the actual position of the scalepointer will be on the canvas, which lies between the normalized min and normalized max parameters of the scale object
             if (canvasPixels[(int)currentCrossPos.Y, (int)currentCrossPos.X].Color == null && outsideFlag)
             {
-                mappedYvalue = Math.Max(height - (currentValueModel - scale.Min) / (scale.Max - scale.Min) * height, 0);
+                mappedYvalue = Math.Max(height - (scale.Max > scale.Min ? (currentValueModel - scale.Min) / (scale.Max - scale.Min) : 0) * height, 0);
                 var mappedBottomLeftCorner_testcase_2 = new Node2(topLeftCorner.x, topLeftCorner.y + mappedYvalue);
                 DrawScalePointer(mappedBottomLeftCorner_testcase_2, width, 2, currentValueModel);
             }
@@ -991,17 +992,16 @@ namespace Opossum2_0_Proto_B
                     break;
                 case OptimizationType.Minimize:
                     // Under Minimize the stored values are negated, so the displayed limits flip
-                    // sign. The smallest stored max becomes the upper display bound and the
-                    // smallest stored min becomes the lower one. Both come from Min() of their
-                    // lists.
-                    MainWindow.DisplayMinNumeric.Text = "≤" + (-1 * Math.Round(maxList.Min(), 2)).ToString();
+                    // sign. The largest stored max becomes the lower display bound and the
+                    // smallest stored min becomes the upper one.
+                    MainWindow.DisplayMinNumeric.Text = "≤" + (-1 * Math.Round(maxList.Max(), 2)).ToString();
                     MainWindow.DisplayMaxNumeric.Text = "≥" + (-1 * Math.Round(minList.Min(), 2)).ToString();
 
                     if (!minBoundParsed)
                     {
-                        // The unparsed display minimum falls back to the negated smallest entry of
+                        // The unparsed display minimum falls back to the negated largest entry of
                         // maxList, matching the "≤" limit shown above.
-                        minBound = -1 * Math.Round(maxList.Min(), 2);
+                        minBound = -1 * Math.Round(maxList.Max(), 2);
                         if (MainWindow.RangeMinInput.Text != "min")
                         {
                             MainWindow.RangeMinInput.Text = "min";
@@ -1024,7 +1024,7 @@ namespace Opossum2_0_Proto_B
                     // the negation at return. Equal bounds count as invalid and reset both inputs.
                     if (minBound >= maxBound)
                     {
-                        minBound = -1 * Math.Round(maxList.Min(), 2);
+                        minBound = -1 * Math.Round(maxList.Max(), 2);
                         maxBound = -1 * Math.Round(minList.Min(), 2);
                         MainWindow.RangeMinInput.Text = "min";
                         MainWindow.RangeMaxInput.Text = "max";

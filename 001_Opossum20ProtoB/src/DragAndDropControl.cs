@@ -69,8 +69,8 @@ namespace Opossum2_0_Proto_B
 
         private void OnDragCompleted(object sender, DragCompletedEventArgs e)
         {
-            // On release the top-left corner is reported without the half-size centre offset used
-            // during the drag.
+            // Left and Top are the cross centre (DrawCross centres the cross there), which the last
+            // accepted drag step set to the point it reported, so the release reports that point.
             double left = Canvas.GetLeft(_parentCanvas);
             double top = Canvas.GetTop(_parentCanvas);
             Point coordinates = new Point(left, top);

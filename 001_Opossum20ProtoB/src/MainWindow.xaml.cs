@@ -304,6 +304,8 @@ namespace Opossum2_0_Proto_B
             lowerBounds.AddRange(Model.LowerBounds.Select(par => Convert.ToDecimal(par)));
             upperBounds.AddRange(Model.UpperBounds.Select(par => Convert.ToDecimal(par)));
             GhInOut.SetSliderDomains(lowerBounds, upperBounds);
+            foreach (var slider in GhInOut.Sliders) slider.Slider.ValueChanged -= MoveCrossToSlider;
+            foreach (var genepool in GhInOut.Genepools) genepool.SolutionExpired -= MoveCrossToGenepool;
             GhInOut.EnableSimulators();
             // Both the point files and the value files are removed by default. They are stored
             // next to the Grasshopper document.
@@ -406,8 +408,7 @@ namespace Opossum2_0_Proto_B
            
             Utilities.BeginLog("BEGIN MainWindow / DrawNewPerformanceMap / SetupPositionCross", ref setupCrossTimer);
             // The cross must be created after DrawRadialVisualization, because it uses
-            // BestSimulatedPoint, _convexPolygon and _convexHull, which that call sets. Each
-            // redraw adds these event subscriptions again.
+            // BestSimulatedPoint, _convexPolygon and _convexHull, which that call sets.
             _positionCross = SetupPositionCross(CanvasGraphicsMap);
             Utilities.EndLog("END MainWindow / DrawNewPerformanceMap / SetupPositionCross", ref setupCrossTimer);
 
@@ -445,9 +446,18 @@ namespace Opossum2_0_Proto_B
             _convexPolygon.MouseLeftButtonDown += ConvexHullLeftMouseClick;
             DragAndDropControl control = new DragAndDropControl(positionCross, _convexHull, this, CrossSize);
             // Any slider change or genepool expiry moves the cross to the mapped current inputs.
-            foreach (var slider in GhInOut.Sliders) slider.Slider.ValueChanged += MoveCrossToSlider;
+            // Each redraw comes here again, so a handler is removed before it is added; OnClosed
+            // removes them.
+            foreach (var slider in GhInOut.Sliders)
+            {
+                slider.Slider.ValueChanged -= MoveCrossToSlider;
+                slider.Slider.ValueChanged += MoveCrossToSlider;
+            }
             foreach (var genepool in GhInOut.Genepools)
+            {
+                genepool.SolutionExpired -= MoveCrossToGenepool;
                 genepool.SolutionExpired += MoveCrossToGenepool;
+            }
 
             return positionCross;
         }
@@ -838,7 +848,7 @@ namespace Opossum2_0_Proto_B
                 }
             }
 
-            var medianLower = Utilities.GetMedian(pixelsd);
+            var medianLower = pixelsd.Count > 0 ? Utilities.GetMedian(pixelsd) : median;
             var medianUpper = Utilities.GetMedian(pixelsu);
 
             var range = medianUpper - medianLower;
@@ -897,7 +907,7 @@ namespace Opossum2_0_Proto_B
                 }
             }
 
-            var medianLower = Utilities.GetMedian(pixelsd);
+            var medianLower = pixelsd.Count > 0 ? Utilities.GetMedian(pixelsd) : median;
             var medianUpper = Utilities.GetMedian(pixelsu);
 
             var range = medianUpper - medianLower;
@@ -1128,8 +1138,10 @@ namespace Opossum2_0_Proto_B
             Utilities.BeginLog("BEGIN MainWindow / DrawVisualizationTaskAsync / Get new objective range", ref getObjectiveRangeNew);
             var minOV = model.Values.Min();
             var maxOV = model.Values.Max();
-            var minVal = evaluatedValues.Min();
-            var maxVal = evaluatedValues.Max();
+            // Points the model could not value are NaN and left out; with none valued, the model's
+            // own range stands.
+            var minVal = evaluatedValues.Where(v => !double.IsNaN(v)).DefaultIfEmpty(minOV).Min();
+            var maxVal = evaluatedValues.Where(v => !double.IsNaN(v)).DefaultIfEmpty(maxOV).Max();
 
             Debug.WriteLine($"MZ ColorScale => newMin = {minVal}");
 
@@ -1553,6 +1565,7 @@ namespace Opossum2_0_Proto_B
 
                 if (values == null || values.Count == 0 || values.Contains(double.NaN))
                 {
+                    GhInOut.DisableSimulators();
                     ErrorMessage.ShowVOpossumError("Invalid objective value found");
                 }
                 else
@@ -1591,7 +1604,7 @@ namespace Opossum2_0_Proto_B
                     GhInOut.DisableSimulators();
                     // A scroll up and down of equal size is raised to refresh the zoom view. The
                     // order depends on the zoom level so that the limit is not hit first.
-                    if(border.zoomFactor <= 15)
+                    if(border.zoomFactor < 15)
                     {
                         SimulateMouseWheelScrollUp();
                         SimulateMouseWheelScrollDown();
@@ -1630,13 +1643,17 @@ namespace Opossum2_0_Proto_B
             LoadingCanvas.Visibility = Visibility.Visible;
             var width = CanvasGraphicsMap.Width;
             var height = CanvasGraphicsMap.Height;
-            // Building the model runs off the UI thread. If it fails, the old mapping is kept.
+            var previousModel = Model;
+            // Building the model runs off the UI thread. If it fails, the old model and mapping are
+            // kept, and the simulators, which its failure path enabled, stay disabled while the
+            // window is open.
             await Task.Run(() =>
             {
                 Utilities.BeginLog("BEGIN MainWindow / RefreshButton_OnClick / Calculate RBF", ref calculateWatch);
                 if (!CalculateRbfModel())
                 {
-                    
+                    Model = previousModel;
+                    GhInOut.DisableSimulators();
                 }
                 else
                 {
@@ -1660,7 +1677,7 @@ namespace Opossum2_0_Proto_B
 
             LoadingCanvas.Visibility = Visibility.Hidden;
 
-            if (border.zoomFactor <= 15)
+            if (border.zoomFactor < 15)
             {
                 SimulateMouseWheelScrollUp();
                 SimulateMouseWheelScrollDown();

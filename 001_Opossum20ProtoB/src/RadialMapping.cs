@@ -98,12 +98,13 @@ namespace Opossum2_0_Proto_B
             var radCoord = GetRadialCoordinateArray(values);
             Debug.WriteLine($@"DV: Mapped Vecs 0 : {radCoord.ElementAt(0)}");
             var pts = Utilities.ScaleAndTranslateVectorToPointD(radCoord, _pixelScale, _pixelTranslation);
-            return CorrectY(pts, PixelHeight);
+            return CorrectY(pts, 2 * PixelCenter.y);
         }
 
         public Node2 MapPoint(double[] value) => MapPoints(new System.Collections.Generic.List<double[]> { value })[0];
 
-        // necessary because origin in canvas is in top-left corner, not bottom-left
+        // necessary because origin in canvas is in top-left corner, not bottom-left; the points are
+        // flipped about the pixel area's middle line, so canvasHeight is the top plus the bottom y
         private static Node2[] CorrectY(Node2[] pts, double canvasHeight)
         {
             for (var j = 0; j < pts.Length; j++)

@@ -434,8 +434,8 @@ namespace Opossum2_0_Proto_B
 
             // compute boundaries for outliers
 
-            double medianLowerHalf = GetMedian(lowerHalfOfVals);
-            // An empty half, as with all values equal, makes GetMedian throw.
+            // The lower half is empty only when all values equal the median, as with a single value.
+            double medianLowerHalf = lowerHalfOfVals.Count > 0 ? GetMedian(lowerHalfOfVals) : medianOfAllVals;
             double medianUpperHalf = GetMedian(upperHalfOfVals);
 
             //  diff

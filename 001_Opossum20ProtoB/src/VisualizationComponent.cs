@@ -77,8 +77,8 @@ namespace Opossum2_0_Proto_B
             // Makes the Grasshopper editor the owner, so the window stays above the editor and
             // minimizes with it.
             var windowHelper = new WindowInteropHelper(MainWindow) { Owner = document.Handle };
-            // The handler is added on every call to ShowMainWindow, so repeated calls subscribe it
-            // more than once.
+            // Removed first, so repeated calls to ShowMainWindow keep a single subscription.
+            document.EditorFoldStateChanged -= MatchOwnerFoldState;
             document.EditorFoldStateChanged += MatchOwnerFoldState;
 
             try
@@ -182,6 +182,7 @@ namespace Opossum2_0_Proto_B
         }
 
         // BIG function. AFAIK the only place we call opossum!
+        // When the model cannot be run, each point gets NaN (no value) and no values file is read.
         public double[] GetRbfOptNewValues(System.Collections.Generic.IEnumerable<double[]> newParameters, System.Collections.Generic.List<SimulatedPoint> addPoints = null)
         {
             Stopwatch localWatch = null;
@@ -191,6 +192,7 @@ namespace Opossum2_0_Proto_B
             Utilities.BeginLog("BEGIN RBFOptModel / GetRbfOptNewValues write points file", ref localWatch);
             WritePoints(newParameters, Path.Combine(_documentFolder, "new_model_points.txt"));
             Utilities.EndLog("END RBFOptModel / GetRbfOptNewValues write points file", ref localWatch);
+            bool success;
 
             // Known simulated results are also written, so the model is run with them added as
             // extra nodes.
@@ -199,15 +201,17 @@ namespace Opossum2_0_Proto_B
                 WritePoints(addPoints.Select(point => point.Params), Path.Combine(_documentFolder, "add_model_points.txt"));
                 WriteValues(addPoints.Select(point => point.Value), Path.Combine(_documentFolder, "add_model_values.txt"));
                 // this is the slow call
-                RunOpossumModel(true, "new_model_points.txt", "new_model_values.txt", "add_model_points.txt",
+                success = RunOpossumModel(true, "new_model_points.txt", "new_model_values.txt", "add_model_points.txt",
                     "add_model_values.txt");
             }
             else
             {
                 // this is the slow call
-                var success = RunOpossumModel(true, "new_model_points.txt", "new_model_values.txt");
+                success = RunOpossumModel(true, "new_model_points.txt", "new_model_values.txt");
             }
             Utilities.EndLog("END RBFOptModel / GetRbfOptNewValues", ref totalWatch);
+            if (!success)
+                return newParameters.Select(point => double.NaN).ToArray();
             return GetFileSingleValues(Path.Combine(_documentFolder, "new_model_values.txt"));
         }
 
@@ -349,13 +353,15 @@ namespace Opossum2_0_Proto_B
             proc.BeginErrorReadLine();
             // Waits with no timeout, so a child that never exits blocks the caller.
             proc.WaitForExit();
+            // A non-zero exit code means the model failed and wrote no new values.
+            var success = proc.ExitCode == 0;
 
             Utilities.BeginLog("BEGIN RBFOptModel / RunOpossumModel Close Process", ref localWatch3);
             proc.Dispose();
             Utilities.EndLog("END RBFOptModel / RunOpossumModel Close Process", ref localWatch3);
             Utilities.EndLog("END RBFOptModel / RunOpossumModel", ref localWatch);
 
-            return true;
+            return success;
         }
 
         public void benchmarkRbfOptModelSingleValue(MainWindow mainWindow)

@@ -339,9 +339,9 @@ namespace Opossum2_0_Proto_B
             {
                 child.ReleaseMouseCapture();
                 Cursor = Cursors.Arrow;
-                // When the zoom is above the maximum, the scroll order is down then up so the
-                // scale is never pushed past the upper limit and refused.
-                if (mainWindow.border.zoomFactor <= maxScaleX)
+                // When the zoom is at or above the maximum, the scroll order is down then up, because
+                // a scroll up at the upper limit is refused.
+                if (mainWindow.border.zoomFactor < maxScaleX)
                 {
                     mainWindow.SimulateMouseWheelScrollUp();
                     mainWindow.SimulateMouseWheelScrollDown();
