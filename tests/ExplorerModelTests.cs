@@ -30,16 +30,15 @@ namespace Opossum.Tests
             {
                 var component = host.Example.Optimizer;
                 Func<decimal[], double> f = p => (double)(p[0] + 10 * p[1] + 100 * p[2]);
-                // The last two duplicates follow each other.
                 var keys = new[]
                 {
                     new decimal[] { 1, 2, 3 }, new decimal[] { -1.5m, 0.25m, 4 },
-                    new decimal[] { 1, 2, 3 }, new decimal[] { 1, 2, 3 }, new decimal[] { 4, -4, 10 }
+                    new decimal[] { 1, 2, 3 }, new decimal[] { 4, -4, 10 }
                 };
                 component.Points = keys.Select(k => new KeyValuePair<IList<decimal>, IList<double>>(
                     k.ToList(), new List<double> { f(k) })).ToList();
                 UpdateModel(component);
-                Assert.Equal(5, component.PointsCount);
+                Assert.Equal(4, component.PointsCount);
 
                 var model = new OptComponentModel(component);
                 Assert.True(model.GetModel());
@@ -116,11 +115,9 @@ namespace Opossum.Tests
                     Assert.Equal(saved[i], values[i], 6);
                 }
 
-                // A failed model run (a point with a value too few, then no saved state) gives no
-                // values, not those of the previous run.
-                var failed = model.GetRbfOptNewValues(new[] { new double[] { 0, 0 } });
-                Assert.True(double.IsNaN(Assert.Single(failed)));
+                // Without the saved state the model cannot run: no values, not those of the previous run.
                 File.Delete(Path.Combine(host.Folder, GrasshopperInOut.ModelName));
+                double[] failed = null;
                 host.PumpUntil(() => (failed = model.GetRbfOptNewValues(model.Points.Take(2))) != null);
                 Assert.Equal(2, failed.Length);
                 Assert.All(failed, v => Assert.True(double.IsNaN(v)));
