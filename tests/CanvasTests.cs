@@ -39,9 +39,10 @@ namespace Opossum.Tests
             var attributes = Attributes(host);
             Assert.Equal(GH_ObjectResponse.Handled, attributes.RespondToMouseDown(canvas, At(Center(attributes.VariablesBox), MouseButtons.Right)));
             Application.DoEvents();
-            // Mono keeps every tool strip in ToolStripManager's list; the open menu is the visible drop-down.
+            // Mono keeps every tool strip in ToolStripManager's list; the open menu is the visible drop-down
+            // that no item owns (a submenu under the pointer may be open too).
             var strips = (IList)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            var menu = strips.Cast<WeakReference>().Select(w => w.Target).OfType<ToolStripDropDownMenu>().Single(m => m.Visible);
+            var menu = strips.Cast<WeakReference>().Select(w => w.Target).OfType<ToolStripDropDownMenu>().Single(m => m.Visible && m.OwnerItem == null);
             var item = menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == text);
             Assert.True(item.Enabled, text + " is disabled");
             item.PerformClick();

@@ -55,6 +55,8 @@ namespace Opossum.Tests
             {
                 var window = Open(host);
                 window.numericUpDown_maxIter.Value = window.numericUpDown_maxIter.Maximum;
+                // The count is static: an earlier test's count would end the wait before this run starts.
+                OptProgress.Reset();
                 window.button_start.PerformClick();
                 host.PumpUntil(() => OptProgress._iterations >= 3);
 
