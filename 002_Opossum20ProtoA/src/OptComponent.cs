@@ -407,7 +407,8 @@ namespace Opossum2_0_Proto_A
             {
                 if (Points != null && Points.Count() > 0)
                 {
-                    pointsCount = Points.Count();
+                    // Rows are numbered as they are written, so a skipped point leaves no gap.
+                    pointsCount = 0;
                     // The width is taken from the first point only, and it is used only in debug
                     // output.
                     columnCount = Points.ElementAt(0).Value.Count<double>();
@@ -448,9 +449,8 @@ namespace Opossum2_0_Proto_A
                     // the order of n squared steps.
                     for (int pointsCounter = 0; pointsCounter < Points.Count(); pointsCounter++)
                     {
-                        // A failure on one row is logged and that row is skipped. Read expects
-                        // rows 0 to PointsCount-1 with no gaps, so it stops at the first missing
-                        // row.
+                        // A failure on one row is logged and that row is skipped. The next row
+                        // takes its number, since Read stops at the first missing row.
                         try
                         {
                             //Debugging
@@ -466,10 +466,10 @@ namespace Opossum2_0_Proto_A
                             //Debugging
 
                             // name objective based on the row counter as labelname is fixed
-                            opossumData.SetDoubleArray(ObjectiveListLabel, pointsCounter, Points.ElementAt(pointsCounter).Value.ToArray<double>());
+                            opossumData.SetDoubleArray(ObjectiveListLabel, pointsCount, Points.ElementAt(pointsCounter).Value.ToArray<double>());
                             IList<decimal> tempParameterList = Points.ElementAt(pointsCounter).Key;
-                            // A point with no parameters gets no ParameterList entry. On Read the
-                            // GetString for that row throws, and reading stops there.
+                            // A point with no parameters is not counted, so the next point
+                            // overwrites its ObjectiveList entry.
                             string joinedPointKey = "";
 
                             if (tempParameterList != null && tempParameterList.Count > 0)
@@ -484,7 +484,8 @@ namespace Opossum2_0_Proto_A
                                 joinedPointKey = string.Join(",", Points.ElementAt(pointsCounter).Key.Select(v => v.ToString(CultureInfo.InvariantCulture)));
                                 Debug.WriteLine("PJ joinedPointKey " + joinedPointKey);
 
-                                opossumData.SetString(ParameterListLabel, pointsCounter, joinedPointKey);
+                                opossumData.SetString(ParameterListLabel, pointsCount, joinedPointKey);
+                                pointsCount++;
 
                             } //end if found parameters
 
@@ -506,7 +507,7 @@ namespace Opossum2_0_Proto_A
 
                 if (Points != null && Points.Count() > 0)
                 {
-                    pointsCount = Points.Count();
+                    pointsCount = 0;
                     // Single objective rows keep only Value[0]; any other values in a row are
                     // dropped.
                     columnCount = 1;
@@ -545,7 +546,7 @@ namespace Opossum2_0_Proto_A
                             //Debugging
 
                             // name objective based on the row counter as labelname is fixed
-                            opossumData.SetDouble(ObjectiveValueLabel, pointsCounter, temp);
+                            opossumData.SetDouble(ObjectiveValueLabel, pointsCount, temp);
 
                             IList<decimal> tempParameterList = Points.ElementAt(pointsCounter).Key;
                             string joinedPointKey = "";
@@ -561,7 +562,8 @@ namespace Opossum2_0_Proto_A
                                 joinedPointKey = string.Join(",", Points.ElementAt(pointsCounter).Key.Select(v => v.ToString(CultureInfo.InvariantCulture)));
                                 Debug.WriteLine("PJ joinedPointKey " + joinedPointKey);
 
-                                opossumData.SetString(ParameterListLabel, pointsCounter, joinedPointKey);
+                                opossumData.SetString(ParameterListLabel, pointsCount, joinedPointKey);
+                                pointsCount++;
 
                             } //end if found parameters
 

@@ -423,6 +423,7 @@ namespace Opossum2_0_Proto_A
                 path = ObjectiveWirePath(grip, bounds);
             }
             g.DrawPath(edge, path);
+            path.Dispose();
            
 
         }
@@ -489,6 +490,7 @@ namespace Opossum2_0_Proto_A
 
             GraphicsPath path = VariablesWirePath(grip, bounds);
             graphics.DrawPath(edge, path);
+            path.Dispose();
         }
 
         /// <summary>
@@ -533,6 +535,7 @@ namespace Opossum2_0_Proto_A
 
             GraphicsPath path = SimulatorWirePath(grip, bounds);
             graphics.DrawPath(edge, path);
+            path.Dispose();
         }
 
         /// Creates the K2 series of paths between anchor and the target location
@@ -564,6 +567,7 @@ namespace Opossum2_0_Proto_A
                 bounds.Inflate(5, 5);
             GraphicsPath path = OutputWirePath(grip, bounds);
             g.DrawPath(edge, path);
+            path.Dispose();
         }
 
         /// Creates the K2 series of paths between anchor and the target location
@@ -612,7 +616,7 @@ namespace Opossum2_0_Proto_A
             {
                 Bounds = RectangleF.Union(Bounds, output.Attributes.Bounds);
             }
-            Bounds.Inflate(2f, 2f);
+            Bounds = RectangleF.Inflate(Bounds, 2f, 2f);
         }
         public override void ExpireLayout()
         {
@@ -1306,6 +1310,7 @@ namespace Opossum2_0_Proto_A
             {
                 componentAttributes._highlightedItem = Guid.Empty;
                 ((ToolStripDropDown)sender).Closing -= MenuClosingEventHandler;
+                Instances.ActiveCanvas.CanvasPostPaintObjects -= MenuCanvasPostPaintEventHandler;
                 Instances.InvalidateCanvas();
                 // This clears the flag set in Show so that right-button releases go back to the
                 // base class.

@@ -189,6 +189,7 @@ namespace Opossum2_0_Proto_A
             if (!started)
             {
                 ErrorMessage.ShowError("Solver " + solverName + " could not be started!", false);
+                _benchmarkLog?.CloseLog();
                 return null;
             }
 

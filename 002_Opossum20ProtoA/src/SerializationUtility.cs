@@ -41,7 +41,7 @@ namespace Opossum2_0_Proto_A
                 for (var i = 0; i < sourceDictionary.Count(); i++)
                 {
                     var key = new List<decimal>(sourceDictionary.ElementAt(i).Key);
-                    var value = sourceDictionary.ElementAt(i).Value;
+                    var value = new List<double>(sourceDictionary.ElementAt(i).Value);
                     copyDict.Add(key, value);
                 }
 
