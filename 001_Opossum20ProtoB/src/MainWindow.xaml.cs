@@ -170,7 +170,7 @@ namespace Opossum2_0_Proto_B
         /// <summary>
         /// Dictionary of evaluated pixels by canvas position.
         /// </summary>
-        public Dictionary<Node2, PixelInfo> PixelInfoDictonary;
+        public Dictionary<Node2, PixelInfo> PixelInfoDictionary;
 
         /// <summary>
         /// Side length of cross graphic in px units
@@ -347,14 +347,14 @@ namespace Opossum2_0_Proto_B
             // Every failure path below re-enables the simulators, so a rejected model leaves
             // Grasshopper able to run as usual.
             bool modelInitialized = false;
-            bool modelDataCache = false;
+            bool modelRead = false;
             Model = null;
 
             try
             {
                 // An ArgumentException from this call is taken to mean that the component's model
                 // has changed since the window was connected.
-                modelDataCache = opossumModel.GetRbfOptCompModel(_component);
+                modelRead = opossumModel.GetRbfOptCompModel(_component);
             }
             catch (ArgumentException)
             {
@@ -363,7 +363,7 @@ namespace Opossum2_0_Proto_B
                 return modelInitialized;
             }
 
-            if (!modelDataCache)
+            if (!modelRead)
             {
                 ErrorMessage.ShowVOpossumError("Sorry. Currently, VOpossum only works with RbfOpt Models.");
                 GhInOut.EnableSimulators();
@@ -793,14 +793,12 @@ namespace Opossum2_0_Proto_B
                 Debug.WriteLine("MZ Label => " + label);
             }
             GlobalLabels = labels;
-            string text = "Mapped Corner Points: ";
-            var count = mappedCornerPts.Count();
-            Debug.WriteLine(text + count.ToString());
+            Debug.WriteLine("Mapped Corner Points: " + mappedCornerPts.Count());
             canvasGraphicsMap.DrawAxes(mappedOrigin, mappedCornerPts, Colors.White, labels);
 
             canvasGraphicsMap.CornerPoints = mappedCornerPts;
             Utilities.BeginLog("BEGIN MainWindow / DrawRadialVisualization / DrawPoints", ref drawPointsWatch);
-            SimulatedPointsAll = canvasGraphicsMap.DrawPoints(PixelInfoDictonary, this);
+            SimulatedPointsAll = canvasGraphicsMap.DrawPoints(PixelInfoDictionary, this);
             Debug.WriteLine($"Number of sim Points: {SimulatedPointsAll.Count}");
             Utilities.EndLog("END MainWindow / DrawRadialVisualization / DrawPoints", ref drawPointsWatch);
             // The last drawn point is taken as the best. This depends on the order of the list
@@ -823,7 +821,7 @@ namespace Opossum2_0_Proto_B
             Debug.WriteLine("MZ: try to remove stuff");
 
             var optType = _component.optimizationType;
-            var pixels = pixelInfos.Select(kvp => kvp.Value).ToList();
+            var pixels = pixelInfos.Select(pixel => pixel.Value).ToList();
             // The sort is needed for the median split below.
             pixels.Sort();
             int count = pixels.Count();
@@ -864,13 +862,13 @@ namespace Opossum2_0_Proto_B
             // keeps values above the lower fence. Any other type returns an empty list.
             if (optType == OptimizationType.Minimize)
             {
-                pixelInfos.Select(kvp => kvp).ToList().ForEach(kvp =>
-                { if (kvp.Value < upperF || double.IsNaN(kvp.Value)) newPixelInfos.Add(kvp); });
+                pixelInfos.Select(pixel => pixel).ToList().ForEach(pixel =>
+                { if (pixel.Value < upperF || double.IsNaN(pixel.Value)) newPixelInfos.Add(pixel); });
             }
             else if (optType == OptimizationType.Maximize)
             {
-                pixelInfos.Select(kvp => kvp).ToList().ForEach(kvp =>
-                { if (kvp.Value > lowerF) newPixelInfos.Add(kvp); });
+                pixelInfos.Select(pixel => pixel).ToList().ForEach(pixel =>
+                { if (pixel.Value > lowerF) newPixelInfos.Add(pixel); });
             }
 
             Debug.WriteLine("MZ: removed stuff");
@@ -959,7 +957,7 @@ namespace Opossum2_0_Proto_B
             Stopwatch getProjectedPoints = null;
             Stopwatch createColorDictionary = null;
             Stopwatch additionalPoints = null;
-            Stopwatch getTrianglutation = null;
+            Stopwatch getTriangulation = null;
             Stopwatch sampleCanvas = null;
             Stopwatch setGlobalHull = null;
             Stopwatch interpolateParameters = null;
@@ -1007,7 +1005,7 @@ namespace Opossum2_0_Proto_B
             Utilities.EndLog("END MainWindow / DrawVisualizationTaskAsync / Get projected RadViz points", ref getProjectedPoints);
 
             Utilities.BeginLog("BEGIN MainWindow / DrawVisualizationTaskAsync / Create color dictionary", ref createColorDictionary);
-            PixelInfoDictonary = CreateVertexDictionary(mappedPoints, model.Points, model.Values);
+            PixelInfoDictionary = CreateVertexDictionary(mappedPoints, model.Points, model.Values);
             Utilities.EndLog("END MainWindow / DrawVisualizationTaskAsync / Create color dictionary", ref createColorDictionary);
 
             // additional points handling
@@ -1020,23 +1018,23 @@ namespace Opossum2_0_Proto_B
                 var mAPoints = mapping.MapPoints(aParams);
                 // New simulated points are merged after the model points. Where two points map to
                 // the same 2D position, the lower value wins.
-                PixelInfoDictonary = AddToVertexDictionary(PixelInfoDictonary, mAPoints, aParams, aValues);
+                PixelInfoDictionary = AddToVertexDictionary(PixelInfoDictionary, mAPoints, aParams, aValues);
             }
             Utilities.EndLog("END MainWindow / DrawVisualizationTaskAsync / Additional points", ref additionalPoints);
 
 
-            Utilities.BeginLog("BEGIN MainWindow / DrawVisualizationTaskAsync / Get Triangulation", ref getTrianglutation);
+            Utilities.BeginLog("BEGIN MainWindow / DrawVisualizationTaskAsync / Get Triangulation", ref getTriangulation);
             var nodeL = new Node2List();
-            PixelInfoDictonary.Select(kvp => kvp.Key).ToList().ForEach(x => nodeL.Append(x));
+            PixelInfoDictionary.Select(kvp => kvp.Key).ToList().ForEach(x => nodeL.Append(x));
 
             Debug.WriteLine($"Number of nodes: {nodeL.Count}");
 
             // The triangulation is built from every dictionary key, so the model points and new
             // points are all vertices.
-            var dealaunay = new Triangulation.DelaunayConnectivity(nodeL);
+            var delaunay = new Triangulation.DelaunayConnectivity(nodeL);
 
             nodeL.Select(x => x).ToList().ForEach(y => Debug.WriteLine($"MZ initialNodes => X: {y.x}, Y:{y.y}"));
-            Utilities.EndLog("END MainWindow / DrawVisualizationTaskAsync / Get Triangulation", ref getTrianglutation);
+            Utilities.EndLog("END MainWindow / DrawVisualizationTaskAsync / Get Triangulation", ref getTriangulation);
 
 
             Utilities.BeginLog("BEGIN MainWindow / DrawVisualizationTaskAsync / Sample canvas grid", ref sampleCanvas);
@@ -1049,8 +1047,8 @@ namespace Opossum2_0_Proto_B
             Utilities.EndLog("END MainWindow / DrawVisualizationTaskAsync / Sample canvas grid", ref sampleCanvas);
 
             Utilities.BeginLog("BEGIN MainWindow / DrawVisualizationTaskAsync / Set global convex hull", ref setGlobalHull);
-            Debug.WriteLine($"MZ: ConvexHull_Points: {PixelInfoDictonary.Select((pair => pair.Key)).ToArray().Length}");
-            _convexHull = Triangulation.GetConvexHull(PixelInfoDictonary.Select((pair => pair.Key)).ToArray());
+            Debug.WriteLine($"MZ: ConvexHull_Points: {PixelInfoDictionary.Select((pair => pair.Key)).ToArray().Length}");
+            _convexHull = Triangulation.GetConvexHull(PixelInfoDictionary.Select((pair => pair.Key)).ToArray());
             Utilities.EndLog("END MainWindow / DrawVisualizationTaskAsync / Set global convex hull", ref setGlobalHull);
 
 
@@ -1059,19 +1057,19 @@ namespace Opossum2_0_Proto_B
             Utilities.BeginLog("BEGIN MainWindow / DrawVisualizationTaskAsync / Interpolate new parameters", ref interpolateParameters);
             double[][] newParameters = new double[countPointsNew][];
             double[] newValues = new double[countPointsNew];
-            var getIndices = new List<int>();
+            var insideHullIndices = new List<int>();
             for (int i = 0; i < countPointsNew; i++)
             {
                 // Samples outside the hull get null parameters and a NaN value. Both mark them as
                 // empty for the rest of this method.
                 if (Triangulation.PointInsidePoly(newPoints[i], _convexHull))
                 {
-                    Node2[] points = dealaunay.FindNeighbors(newPoints[i]);
+                    Node2[] points = delaunay.FindNeighbors(newPoints[i]);
                     double[][] paramsNeighbors =
-                        points.Select((key => PixelInfoDictonary[key].Parameters)).ToArray();
+                        points.Select((key => PixelInfoDictionary[key].Parameters)).ToArray();
                     newParameters[i] =
                         Interpolation.InterpolateParametersBarycentric(newPoints[i], points, paramsNeighbors);
-                    getIndices.Add(i);
+                    insideHullIndices.Add(i);
                 }
                 else
                 {
@@ -1084,9 +1082,9 @@ namespace Opossum2_0_Proto_B
                 Utilities.BeginLog("BEGIN MainWindow / DrawVisualizationTaskAsync / Get interpolated RBFOpt values", ref interpolateValues);
             Debug.WriteLine("Getting interpolated values!");
 
-            var parametersToEvaluate = getIndices.Select(index => newParameters[index]).ToList();
+            var parametersToEvaluate = insideHullIndices.Select(index => newParameters[index]).ToList();
             Debug.WriteLine($"MZ params to evaluate count: {parametersToEvaluate.Count}");
-            // Only the samples inside the hull are evaluated. getIndices maps each result back to
+            // Only the samples inside the hull are evaluated. insideHullIndices maps each result back to
             // its grid slot.
             var evaluatedValues = model.GetRbfOptNewValues(parametersToEvaluate, SimulatedPointsNew);
             Debug.WriteLine($"PJ parametersToEvaluate newValues evaluatedValues " + parametersToEvaluate.Count.ToString() + " " + newValues.Length.ToString() + " " + evaluatedValues.Length.ToString());
@@ -1104,13 +1102,13 @@ namespace Opossum2_0_Proto_B
 
             for (var i = 0; i < parametersToEvaluate.Count; i++)
             {
-                var index = getIndices[i];
+                var index = insideHullIndices[i];
                 newValues[index] = evaluatedValues[i];
             }
 
 
-            var keys = PixelInfoDictonary.Select(k => k.Key).ToList();
-            var values = PixelInfoDictonary.Select(v => v.Value.Value).ToList();
+            var keys = PixelInfoDictionary.Select(k => k.Key).ToList();
+            var values = PixelInfoDictionary.Select(v => v.Value.Value).ToList();
 
             
 
@@ -1121,7 +1119,7 @@ namespace Opossum2_0_Proto_B
                 // value. If several are close enough, the one enumerated last wins.
                 Parallel.For(0, countPointsNew, i =>
                 {
-                    foreach (var kvp in PixelInfoDictonary.Where(kvp => (kvp.Value.CanvasPosition - newPoints[i]).Length() < GlobalWidthStepSize))
+                    foreach (var kvp in PixelInfoDictionary.Where(kvp => (kvp.Value.CanvasPosition - newPoints[i]).Length() < GlobalWidthStepSize))
                     {
                         newValues[i] = kvp.Value.Value;
                     }
@@ -1176,7 +1174,7 @@ namespace Opossum2_0_Proto_B
             // candidates, not from the fences computed above.
             var autoBounds = _canvasGraphicsLegend.SetColorRangeInput(maxList, minList, _component.optimizationType);
             Debug.WriteLine($"MZ ColorRange => auto bounds min = {autoBounds[0]}, max = {autoBounds[1]} ");
-            var scale = new ColorScale
+            Colorscale = new ColorScale
             {
                 Min = autoBounds[0],
                 Max = autoBounds[1],
@@ -1184,7 +1182,6 @@ namespace Opossum2_0_Proto_B
                 LogWidth = double.NaN
 
             };
-            Colorscale = scale;
             Utilities.EndLog("END MainWindow / DrawVisualizationTaskAsync / Get new objective range", ref getObjectiveRangeNew);
 
             //combine old and new pixels
@@ -1286,9 +1283,9 @@ namespace Opossum2_0_Proto_B
                 // new value.
                 if (newVertices.ContainsKey(newPixel.CanvasPosition))
                 {
-                    double uppdatedValue = newVertices[newPixel.CanvasPosition].Value;
+                    double existingValue = newVertices[newPixel.CanvasPosition].Value;
 
-                    if (double.IsNaN(uppdatedValue) || newPixel.Value < uppdatedValue)
+                    if (double.IsNaN(existingValue) || newPixel.Value < existingValue)
                         newVertices[newPixel.CanvasPosition] = newPixel;
                 }
                 else
@@ -1388,16 +1385,16 @@ namespace Opossum2_0_Proto_B
         {
             // The grid includes both edges. For example, a height of 4509 with a step of 4 gives
             // 1127 steps and 1128 rows.
-            int steps_Y = (canvasHeight - 1) / stepHeight; ;
+            int steps_Y = (canvasHeight - 1) / stepHeight;
             int steps_X = (canvasWidth - 1) / stepWidth;
 
 
             // In debug builds the canvas size minus 1 must be a multiple of the step. Otherwise
             // the last row or column would fall short of the edge.
             Debug.Assert(stepHeight * steps_Y == canvasHeight - 1,
-                $"Canvas Height: {canvasHeight} Step CrossSize: {stepHeight} Steps: {steps_Y}");
+                $"Canvas Height: {canvasHeight} Step Size: {stepHeight} Steps: {steps_Y}");
             Debug.Assert(stepWidth * steps_X == canvasWidth - 1,
-                $"Canvas Width: {canvasWidth} Step CrossSize: {stepWidth} Steps: {steps_X}");
+                $"Canvas Width: {canvasWidth} Step Size: {stepWidth} Steps: {steps_X}");
 
 
             Node2[] points = new Node2[(steps_Y + 1) * (steps_X + 1)];
@@ -1604,7 +1601,7 @@ namespace Opossum2_0_Proto_B
                     GhInOut.DisableSimulators();
                     // A scroll up and down of equal size is raised to refresh the zoom view. The
                     // order depends on the zoom level so that the limit is not hit first.
-                    if(border.zoomFactor < 15)
+                    if(border.zoomFactor < ZoomBorder.maxScaleX)
                     {
                         SimulateMouseWheelScrollUp();
                         SimulateMouseWheelScrollDown();
@@ -1677,7 +1674,7 @@ namespace Opossum2_0_Proto_B
 
             LoadingCanvas.Visibility = Visibility.Hidden;
 
-            if (border.zoomFactor < 15)
+            if (border.zoomFactor < ZoomBorder.maxScaleX)
             {
                 SimulateMouseWheelScrollUp();
                 SimulateMouseWheelScrollDown();
@@ -1692,12 +1689,11 @@ namespace Opossum2_0_Proto_B
             // At zoom 1 the instruction overlay is shown again.
             if (border.zoomFactor == 1)
             {
-                var testInstructionTextBorderList = Utilities.GetLogicalChildCollection<Border>(OutputBoxMap);
-                foreach (var result in testInstructionTextBorderList)
+                var instructionTextBorderList = Utilities.GetLogicalChildCollection<Border>(OutputBoxMap);
+                foreach (var instructionTextBorder in instructionTextBorderList)
                 {
-                    Border tempITB = (Border)result;
-                    if (tempITB.Name == "instructionTextBorder")
-                    { tempITB.Visibility = Visibility.Visible; }
+                    if (instructionTextBorder.Name == "instructionTextBorder")
+                    { instructionTextBorder.Visibility = Visibility.Visible; }
                 }
             }
 
@@ -1742,23 +1738,23 @@ namespace Opossum2_0_Proto_B
 
         public void SimulateMouseWheelScrollDown()
 			{
-            MouseWheelEventArgs mouseWheelUpEvent = new MouseWheelEventArgs(Mouse.PrimaryDevice, 0, -5);
-            mouseWheelUpEvent.RoutedEvent = MouseWheelEvent;
-            border.RaiseEvent(mouseWheelUpEvent);
+            MouseWheelEventArgs mouseWheelDownEvent = new MouseWheelEventArgs(Mouse.PrimaryDevice, 0, -5);
+            mouseWheelDownEvent.RoutedEvent = MouseWheelEvent;
+            border.RaiseEvent(mouseWheelDownEvent);
             }
 
         public void SimulateMouseRightClickButton()
             {
-            MouseButtonEventArgs mouseRightLeftButtonDownEvent = new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Right);
-            mouseRightLeftButtonDownEvent.RoutedEvent = PreviewMouseRightButtonDownEvent;
-            border.RaiseEvent(mouseRightLeftButtonDownEvent);
+            MouseButtonEventArgs mouseRightButtonDownEvent = new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Right);
+            mouseRightButtonDownEvent.RoutedEvent = PreviewMouseRightButtonDownEvent;
+            border.RaiseEvent(mouseRightButtonDownEvent);
             }
 
         public void SimulateMouseLeftClickButton()
             {
-            MouseButtonEventArgs mouseLeftLeftButtonDownEvent = new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left);
-            mouseLeftLeftButtonDownEvent.RoutedEvent = PreviewMouseLeftButtonDownEvent;
-            border.RaiseEvent(mouseLeftLeftButtonDownEvent);
+            MouseButtonEventArgs mouseLeftButtonDownEvent = new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left);
+            mouseLeftButtonDownEvent.RoutedEvent = PreviewMouseLeftButtonDownEvent;
+            border.RaiseEvent(mouseLeftButtonDownEvent);
             }
 
 

@@ -87,7 +87,7 @@ namespace Opossum2_0_Proto_B
             // This is a hack. Need to have the class defined ahead of the matrix.
 
             // to rebuild the matrix transform for the selected element (self)
-            if (_mainWindow.border.zoomFactor < 15)
+            if (_mainWindow.border.zoomFactor < ZoomBorder.maxScaleX)
             {
                 _mainWindow.SimulateMouseWheelScrollUp();
                 _mainWindow.SimulateMouseWheelScrollDown();
