@@ -161,7 +161,7 @@ namespace Opossum2_0_Proto_B
         {
             // Polygon points are relative to origin, because the polygon itself is placed at
             // origin below.
-            var convertPoint = new _Convert(node => new Point(node.x, node.y));
+            var convertPoint = new NodeToPoint(node => new Point(node.x, node.y));
             var p = new Polygon
             {
                 Stroke = new SolidColorBrush(strokeColor),
@@ -208,7 +208,7 @@ namespace Opossum2_0_Proto_B
             var leftmid = new Point(-size / 2, 0);
 
             //draw the lines
-            var lr = new Line
+            var verticalLine = new Line
             {
                 X1 = topmid.X,
                 Y1 = topmid.Y,
@@ -218,8 +218,8 @@ namespace Opossum2_0_Proto_B
                 StrokeThickness = stroke,
                 Name = positionCrossLineName
             };
-            canvas.Children.Add(lr);
-            var lu = new Line
+            canvas.Children.Add(verticalLine);
+            var horizontalLine = new Line
             {
                 X1 = rightmid.X,
                 Y1 = rightmid.Y,
@@ -229,7 +229,7 @@ namespace Opossum2_0_Proto_B
                 StrokeThickness = stroke,
                 Name = positionCrossLineName
             };
-            canvas.Children.Add(lu);
+            canvas.Children.Add(horizontalLine);
 
             Canvas.SetLeft(canvas, center.x);
             Canvas.SetTop(canvas, center.y);
@@ -454,9 +454,7 @@ namespace Opossum2_0_Proto_B
                 Text = "Parameters",
                 Foreground = new SolidColorBrush(Colors.White),
             };
-            // Reuses the slider text-border height (30) as a horizontal offset from the canvas
-            // middle.
-            Canvas.SetLeft(paramsText, Canvas.Width / 2 - zoomSliderTextBorderHeight);
+            Canvas.SetLeft(paramsText, Canvas.Width / 2 - 30);
             Canvas.SetTop(paramsText, 15);
 
             Canvas.Children.Add(paramsText);
@@ -579,7 +577,7 @@ namespace Opossum2_0_Proto_B
             {
                 RenderTransformOrigin = new Point(0.5, 0.5),
                 Width = arrowPointBorderWidth,
-                Height = 50
+                Height = arrowPointBorderHeight
             };
             var label = new TextBlock
             {
@@ -788,7 +786,7 @@ namespace Opossum2_0_Proto_B
             Void = new Polygon
             {
                 Points = points,
-                Fill = new SolidColorBrush(Color.FromArgb(globalDataPointZIndex, 255, 255, 255)),
+                Fill = new SolidColorBrush(Color.FromArgb(50, 255, 255, 255)),
                 Stroke = new SolidColorBrush(Colors.White),
                 StrokeThickness = 0.5
             };
@@ -829,7 +827,7 @@ namespace Opossum2_0_Proto_B
             {
                 RenderTransformOrigin = new Point(0.5, 0.5),
                 Width = arrowPointBorderWidth,
-                Height = 50
+                Height = arrowPointBorderHeight
             };
             var label = new TextBlock
             {
@@ -891,8 +889,7 @@ namespace Opossum2_0_Proto_B
                 Foreground = new SolidColorBrush(Colors.White)
             };
             //slider style
-            var slider_style = (Style)MainWindow.TryFindResource(zoomSliderStyleName);
-            zoomSlider.Style = slider_style;
+            zoomSlider.Style = (Style)MainWindow.TryFindResource(zoomSliderStyleName);
 
             // ValueChanged event
             zoomSlider.ValueChanged += ZoomSlider_ValueChanged;
@@ -1039,7 +1036,7 @@ namespace Opossum2_0_Proto_B
 
             return new double[2] { minBound, maxBound };
         }
-        private delegate Point _Convert(Node2 node);
+        private delegate Point NodeToPoint(Node2 node);
 
     }
 }

@@ -184,9 +184,8 @@ namespace Opossum2_0_Proto_B
                 List<Line> lines = Utilities.GetLogicalChildCollection<Line>(child);
 
                 // Adjusts cross and line thickness.
-                foreach (object c in lines)
+                foreach (Line l in lines)
                 {
-                    Line l = (Line)c;
                     if (l.Name == "positionCrossLine")
                     {
                         // Cross lines get their own transform from the old scale so they do not
@@ -198,27 +197,25 @@ namespace Opossum2_0_Proto_B
                 List<Ellipse> ellipses = Utilities.GetLogicalChildCollection<Ellipse>(child);
 
                 // Adjusts cross and line thickness.
-                foreach (object c in ellipses)
+                foreach (Ellipse ellipse in ellipses)
                 {
-                    Ellipse l = (Ellipse)c;
-                    if (l.Name == "dataPointEllipse")
+                    if (ellipse.Name == "dataPointEllipse")
                     {
-                        l.RenderTransform = Utilities.GetOldScaleTransform(oldScaleX, oldScaleY);
+                        ellipse.RenderTransform = Utilities.GetOldScaleTransform(oldScaleX, oldScaleY);
                     }
                 }
 
                 //Keep line thickness of connection line at grid level,
                 List<Line> lineCollection = Utilities.GetLogicalChildCollection<Line>(child);
-                foreach (object c in lineCollection)
+                foreach (Line l in lineCollection)
                 {
-                    Line l = (Line)c;
                     if (l.Name == "axisLine")
                     {
                         if (scale.ScaleX != 0)
                         {
                             // Dividing by the scale keeps the axis stroke at about 2 screen pixels
                             // whatever the zoom; the zero check guards the division.
-                            l.StrokeThickness = 2 / scale.ScaleX;
+                            l.StrokeThickness = CanvasGraphics.axisStrokeThickness / scale.ScaleX;
                         }
                     }
                 }
@@ -230,9 +227,8 @@ namespace Opossum2_0_Proto_B
 
                 //Clear old annotation shapes
                 List<Border> arrowPointBorderCollection = Utilities.GetLogicalChildCollection<Border>(child);
-                foreach (object c in arrowPointBorderCollection)
+                foreach (Border border in arrowPointBorderCollection)
                 {
-                    Border border = (Border)c;
                     if (border.Name == "arrowPointBorder")
                     {
                         parentCanvas.Children.Remove(border);
@@ -241,9 +237,8 @@ namespace Opossum2_0_Proto_B
 
                 //Clear old text box annotations
                 List<TextBlock> labelTextBoxCollection = Utilities.GetLogicalChildCollection<TextBlock>(child);
-                foreach (object c in labelTextBoxCollection)
+                foreach (TextBlock textBlock in labelTextBoxCollection)
                 {
-                    TextBlock textBlock = (TextBlock)c;
                     if (textBlock.Name == "labelTextBlock")
                     {
                         parentCanvas.Children.Remove(textBlock);
@@ -252,9 +247,8 @@ namespace Opossum2_0_Proto_B
 
                 //Clear Lines from annotation shapes
                 List<Line> arrowPointLineCollection = Utilities.GetLogicalChildCollection<Line>(child);
-                foreach (object c in arrowPointLineCollection)
+                foreach (Line line in arrowPointLineCollection)
                 {
-                    Line line = (Line)c;
                     if (line.Name == "arrowPointLine")
                     {
                         parentCanvas.Children.Remove(line);
@@ -274,30 +268,28 @@ namespace Opossum2_0_Proto_B
                     }
                     // Marker size 5 divided by the scale keeps arrow points a constant screen
                     // size.
-                    cG.AddArrowPoint(mainWindow.MapCenterForZoomBorder.ToWpfVector(), new System.Windows.Vector(mainWindow.GlobalCornerPoints[i].x, mainWindow.GlobalCornerPoints[i].y), 5 / scale.ScaleX, userLabel, Colors.White);
+                    cG.AddArrowPoint(mainWindow.MapCenterForZoomBorder.ToWpfVector(), new System.Windows.Vector(mainWindow.GlobalCornerPoints[i].x, mainWindow.GlobalCornerPoints[i].y), CanvasGraphics.arrowPointLength / scale.ScaleX, userLabel, Colors.White);
                 }
 
                 //Set line thickness
                 List<Line> arrowPointLines = Utilities.GetLogicalChildCollection<Line>(child);
 
                 // Adjusts cross and line thickness.
-                foreach (object c in arrowPointLines)
+                foreach (Line l in arrowPointLines)
                 {
-                    Line l = (Line)c;
                     if (l.Name == "arrowPointLine")
                     {
                         if (scale.ScaleX != 0)
                         {
-                            l.StrokeThickness = 2 / scale.ScaleX;
+                            l.StrokeThickness = CanvasGraphics.arrowPointStrokeThickness / scale.ScaleX;
                         }
                     }
                 }
 
                 //Adjust arrow point annotation shapes to have constant size
                 List<Border> arrowPointBorderCollectionClone = Utilities.GetLogicalChildCollection<Border>(child);
-                foreach (object c in arrowPointBorderCollectionClone)
+                foreach (Border border in arrowPointBorderCollectionClone)
                 {
-                    Border border = (Border)c;
                     if (border.Name == "arrowPointBorder")
                     {
                         border.Visibility = Visibility.Visible;

@@ -49,8 +49,7 @@ namespace Visualization {
 
         #region Conversion
         public static double ConvertStandardized(double val) {
-            var strength = 0;
-            return strength;
+            return 0;
         }
 
         /// <summary>
