@@ -133,8 +133,8 @@ namespace Opossum2_0_Proto_B
                     Array.Copy(newValues, offset, values, 0, cellN);
                     offset += cellN;
 
-                    var bitmap = Get2DPlot(plotSize, edge, scale, values, column, row);
-                    images[row, column] = WritePlot(bitmap, plotSize);
+                    var colors = Get2DPlot(plotSize, edge, scale, values, column, row);
+                    images[row, column] = WritePlot(colors, plotSize);
                 }
             }
 
@@ -170,31 +170,30 @@ namespace Opossum2_0_Proto_B
         /// </summary>
         private static Image WritePlot(Color[,] colors, int size)
         {
-            // These are pixel dimensions, not DPI; the bitmap itself is created at 96 DPI.
-            int dpi_x = size;
-            int dpi_y = size;
+            int width = size;
+            int height = size;
 
             PixelFormat pixelFormat = PixelFormats.Bgr32;
             int bytesPerPixel = (pixelFormat.BitsPerPixel / 8);
 
-            byte[] pixelData = new byte[dpi_y * dpi_x * bytesPerPixel];
+            byte[] pixelData = new byte[height * width * bytesPerPixel];
 
-            for (int row = 0; row < dpi_y; row++)
+            for (int row = 0; row < height; row++)
             {
-                for (int column = 0; column < dpi_x; column++)
+                for (int column = 0; column < width; column++)
                 {
                     // Bgr32 stores bytes in B, G, R order and the fourth byte is left at zero and
                     // ignored; the stride is width × 4.
-                    pixelData[row * dpi_x * bytesPerPixel + column * bytesPerPixel] = colors[row, column].B;
-                    pixelData[row * dpi_x * bytesPerPixel + column * bytesPerPixel + 1] = colors[row, column].G;
-                    pixelData[row * dpi_x * bytesPerPixel + column * bytesPerPixel + 2] = colors[row, column].R;
+                    pixelData[row * width * bytesPerPixel + column * bytesPerPixel] = colors[row, column].B;
+                    pixelData[row * width * bytesPerPixel + column * bytesPerPixel + 1] = colors[row, column].G;
+                    pixelData[row * width * bytesPerPixel + column * bytesPerPixel + 2] = colors[row, column].R;
                 }
             }
-            var rect = new Int32Rect(0, 0, dpi_x, dpi_y);
+            var rect = new Int32Rect(0, 0, width, height);
 
             //Create single Image layer
-            var bitmap = new WriteableBitmap(dpi_x, dpi_y, 96, 96, PixelFormats.Bgr32, null);
-            bitmap.WritePixels(rect, pixelData, dpi_x * bytesPerPixel, 0);
+            var bitmap = new WriteableBitmap(width, height, 96, 96, PixelFormats.Bgr32, null);
+            bitmap.WritePixels(rect, pixelData, width * bytesPerPixel, 0);
 
             return new Image { Source = bitmap };
         }

@@ -111,8 +111,7 @@ namespace Opossum2_0_Proto_B
         {
             var bas = BarycentricCoordinates(point, ptsAbc);
             //get new value
-            var val = values[0] * bas[0] + values[1] * bas[1] + values[2] * bas[2];
-            return val;
+            return values[0] * bas[0] + values[1] * bas[1] + values[2] * bas[2];
         }
 
         public static double[]
@@ -207,9 +206,8 @@ namespace Opossum2_0_Proto_B
             // Zero when the cell has no width or height: a single row or column of pixels gives a
             // zero product, so num is infinite and every value comes out as NaN or infinity.
             var num = 1 / ((x2 - x1) * (y2 - y1));
-            var val = num * (val11 * (x2 - x) * (y2 - y) + val21 * (x - x1) * (y2 - y) + val12 * (x2 - x) * (y - y1) +
-                             val22 * (x - x1) * (y - y1));
-            return val;
+            return num * (val11 * (x2 - x) * (y2 - y) + val21 * (x - x1) * (y2 - y) + val12 * (x2 - x) * (y - y1) +
+                          val22 * (x - x1) * (y - y1));
         }
 
         /// <summary>

@@ -57,11 +57,11 @@ namespace Opossum2_0_Proto_B
                 _range[i] = _upperBounds[i] - _lowerBounds[i];
 
             // get bounding box of all data with axis centre as "_mapOrigin"
-            var temp = GetRadialCoordinateArray(model.Points);
-            var minX = temp.Min(vector => vector.X);
-            var maxX = temp.Max(vector => vector.X);
-            var minY = temp.Min(vector => vector.Y);
-            var maxY = temp.Max(vector => vector.Y);
+            var radialCoordinates = GetRadialCoordinateArray(model.Points);
+            var minX = radialCoordinates.Min(vector => vector.X);
+            var maxX = radialCoordinates.Max(vector => vector.X);
+            var minY = radialCoordinates.Min(vector => vector.Y);
+            var maxY = radialCoordinates.Max(vector => vector.Y);
 
             // The extent is doubled around the origin so the origin stays centred. For example,
             // minX = -0.3 and maxX = 0.7 give a width of 1.4.
@@ -84,11 +84,11 @@ namespace Opossum2_0_Proto_B
             
             _pixelScale = _pixelScale * zoomFactor;
 
-            var temp2 = Vector.Subtract(dataCenter, _mapOrigin);
+            var dataOffset = Vector.Subtract(dataCenter, _mapOrigin);
 
             // This shifts the data centre onto the pixel centre. The Y value is flipped later in
             // CorrectY.
-            _pixelTranslation = Vector.Subtract(new Vector(PixelCenter.x, PixelCenter.y), temp2);
+            _pixelTranslation = Vector.Subtract(new Vector(PixelCenter.x, PixelCenter.y), dataOffset);
         }
 
         // main mapping method: for every input vector, give corresponding vector in pixel space

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using Node2F = Grasshopper.Kernel.Geometry.Node2;
+using Node2 = Grasshopper.Kernel.Geometry.Node2;
 using Vector = System.Windows.Vector;
 
 namespace Opossum2_0_Proto_B
@@ -18,13 +18,13 @@ namespace Opossum2_0_Proto_B
         public MainWindow MainWindow;
 
         public double DotRadius { get; }
-        public Node2F CenterN { get; }
-        public Node2F CornerN { get; }
+        public Node2 CenterN { get; }
+        public Node2 CornerN { get; }
 
         public int AxisNumber;
 
         public SliderDragControl(Canvas canvas, double radius,
-            Node2F center, Node2F corner, MainWindow mainWindow, int axisNumber)
+            Node2 center, Node2 corner, MainWindow mainWindow, int axisNumber)
         {
             this.MainWindow = mainWindow;
             AxisNumber = axisNumber;
@@ -75,13 +75,13 @@ namespace Opossum2_0_Proto_B
 
             // Vector.Multiply of two vectors is their dot product. Equal start and end points give
             // a zero length here, so the ratio is NaN.
-            var magnitude = Vector.Multiply(startToPoint, startToEnd) / startToEnd.LengthSquared;
+            var ratio = Vector.Multiply(startToPoint, startToEnd) / startToEnd.LengthSquared;
 
             // clamps ratio to 0-1
-            if (magnitude < 0) magnitude = 0;
-            else if (magnitude > 1) magnitude = 1;
+            if (ratio < 0) ratio = 0;
+            else if (ratio > 1) ratio = 1;
 
-            return magnitude;
+            return ratio;
         }
     }
 }

@@ -153,8 +153,7 @@ namespace Opossum2_0_Proto_B
 			public double GetSearchAngle(Node2 searchNode)
 			{
 				var closestNodeIndex = FindClosestNode(searchNode);
-				double angle = GetAngleBetweenNodes(NodeList[closestNodeIndex], searchNode);
-				return angle;
+				return GetAngleBetweenNodes(NodeList[closestNodeIndex], searchNode);
 			}
 
 			/// <summary>

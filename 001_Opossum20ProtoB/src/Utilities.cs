@@ -39,9 +39,7 @@ namespace Opossum2_0_Proto_B
             double newX = point.x * Math.Cos(rad) - point.y * Math.Sin(rad);
             double newY = point.x * Math.Sin(rad) + point.y * Math.Cos(rad);
 
-            Vector newV = new Vector(newX, newY);
-
-            return newV;
+            return new Vector(newX, newY);
         }
 
         /// <summary>
@@ -56,9 +54,7 @@ namespace Opossum2_0_Proto_B
             double newX = point.X * Math.Cos(rad) - point.Y * Math.Sin(rad);
             double newY = point.X * Math.Sin(rad) + point.Y * Math.Cos(rad);
 
-            Vector newV = new Vector(newX, newY);
-
-            return newV;
+            return new Vector(newX, newY);
         }
 
         /// <summary>
@@ -182,9 +178,7 @@ namespace Opossum2_0_Proto_B
         public static double RadiansToDegrees(double radians)
         {
             // Example: π radians gives 180 degrees.
-            double degrees = 180 / Math.PI * radians;
-
-            return degrees;
+            return 180 / Math.PI * radians;
         }
 
         /// <summary>
@@ -194,9 +188,7 @@ namespace Opossum2_0_Proto_B
         /// <returns></returns>
         public static System.Windows.Point Node2ToPoint(Node2 node)
         {
-            System.Windows.Point pt = new System.Windows.Point(node.x, node.y);
-
-            return pt;
+            return new System.Windows.Point(node.x, node.y);
         }
 
         /// <summary>
@@ -246,13 +238,13 @@ namespace Opossum2_0_Proto_B
             return (1.0 / (currentScale + zoom));
         }
 
-        public static System.Windows.Media.TranslateTransform GetOldTranslateTransform(System.Windows.Media.TranslateTransform tt, double abosuluteX, double abosuluteY, System.Windows.Point relative)
+        public static System.Windows.Media.TranslateTransform GetOldTranslateTransform(System.Windows.Media.TranslateTransform tt, double absoluteX, double absoluteY, System.Windows.Point relative)
         {
             System.Windows.Media.TranslateTransform transform = new TranslateTransform();
             // The new offset is the absolute position minus the current translation, minus the
             // relative point.
-            transform.X = (-tt.X + abosuluteX) - relative.X * 1.0;
-            transform.Y = (-tt.Y + abosuluteY) - relative.Y * 1.0;
+            transform.X = (-tt.X + absoluteX) - relative.X;
+            transform.Y = (-tt.Y + absoluteY) - relative.Y;
 
             return transform;
         }
@@ -445,8 +437,8 @@ namespace Opossum2_0_Proto_B
             double percentile = (vals.Max() - medianUpperHalf) / 100;
 
             // min and max non outlier values 
-            double minBoud = medianUpperHalf + percentile;
-            double maxBoud = medianLowerHalf - diffMid * percentile;
+            double upperBound = medianUpperHalf + percentile;
+            double lowerBound = medianLowerHalf - diffMid * percentile;
 
             // If optType matches none of the branches below, both bounds stay NaN.
             min = double.NaN;
@@ -460,7 +452,7 @@ namespace Opossum2_0_Proto_B
 
                 // For maximize, only the upper bound is derived; the lower bound is the observed
                 // minimum.
-                max = minBoud;
+                max = upperBound;
             }
 
             // we are looking for a minimum
@@ -468,7 +460,7 @@ namespace Opossum2_0_Proto_B
             {
                 // For minimize, only the lower bound is derived; the upper bound is the observed
                 // maximum.
-                min = maxBoud;
+                min = lowerBound;
 
                 // use the observed highest number, do not use the max bound 
                 max = vals.Max();

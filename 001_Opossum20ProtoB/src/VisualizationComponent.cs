@@ -72,14 +72,14 @@ namespace Opossum2_0_Proto_B
             if (MainWindow == null || MainWindow.IsClosed)
                 MainWindow = new MainWindow(OptimizationComponent);
 
-            var document = Grasshopper.Instances.DocumentEditor;
+            var editor = Grasshopper.Instances.DocumentEditor;
 
             // Makes the Grasshopper editor the owner, so the window stays above the editor and
             // minimizes with it.
-            var windowHelper = new WindowInteropHelper(MainWindow) { Owner = document.Handle };
+            var windowHelper = new WindowInteropHelper(MainWindow) { Owner = editor.Handle };
             // Removed first, so repeated calls to ShowMainWindow keep a single subscription.
-            document.EditorFoldStateChanged -= MatchOwnerFoldState;
-            document.EditorFoldStateChanged += MatchOwnerFoldState;
+            editor.EditorFoldStateChanged -= MatchOwnerFoldState;
+            editor.EditorFoldStateChanged += MatchOwnerFoldState;
 
             try
             {
@@ -104,10 +104,9 @@ namespace Opossum2_0_Proto_B
         // matches fold of document editor to fold state of mainWindow
         private void MatchOwnerFoldState(GH_DocumentEditor sender, EventArgs e)
         {
-            var replacement = sender;
             // This assumes the Windows Forms and WPF WindowState enums share the same numeric
             // values for normal, minimized and maximized.
-            MainWindow.WindowState = (WindowState)replacement.WindowState;
+            MainWindow.WindowState = (WindowState)sender.WindowState;
         }
 
         private void TryShowWindow(MainWindow window)
@@ -274,8 +273,8 @@ namespace Opossum2_0_Proto_B
         private bool RunOpossumModel(bool bolApproximate, string pointFile, string valueFile, string addPointFile = null, string addValueFile = null)
         {
             Stopwatch localWatch = null;
-            Stopwatch localWatch2 = null;
-            Stopwatch localWatch3 = null;
+            Stopwatch startProcessWatch = null;
+            Stopwatch closeProcessWatch = null;
             var statePath = Path.Combine(_documentFolder, _stateFileName);
             // The external model needs a saved state file from an earlier optimization run, so the
             // method stops here if that file is missing.
@@ -331,7 +330,7 @@ namespace Opossum2_0_Proto_B
 
             Utilities.BeginLog("BEGIN RBFOptModel / RunOpossumModel", ref localWatch);
 
-            Utilities.BeginLog("BEGIN RBFOptModel / RunOpossumModel Start Process", ref localWatch2);
+            Utilities.BeginLog("BEGIN RBFOptModel / RunOpossumModel Start Process", ref startProcessWatch);
             var processInfo = new ProcessStartInfo(fileName, processParams)
             {
                 UseShellExecute = false,
@@ -342,7 +341,7 @@ namespace Opossum2_0_Proto_B
             };
 
             var proc = Process.Start(processInfo);
-            Utilities.EndLog("END RBFOptModel / RunOpossumModel Start Process", ref localWatch2);
+            Utilities.EndLog("END RBFOptModel / RunOpossumModel Start Process", ref startProcessWatch);
             if (proc == null)
             {
                 return false;
@@ -356,9 +355,9 @@ namespace Opossum2_0_Proto_B
             // A non-zero exit code means the model failed and wrote no new values.
             var success = proc.ExitCode == 0;
 
-            Utilities.BeginLog("BEGIN RBFOptModel / RunOpossumModel Close Process", ref localWatch3);
+            Utilities.BeginLog("BEGIN RBFOptModel / RunOpossumModel Close Process", ref closeProcessWatch);
             proc.Dispose();
-            Utilities.EndLog("END RBFOptModel / RunOpossumModel Close Process", ref localWatch3);
+            Utilities.EndLog("END RBFOptModel / RunOpossumModel Close Process", ref closeProcessWatch);
             Utilities.EndLog("END RBFOptModel / RunOpossumModel", ref localWatch);
 
             return success;

@@ -48,7 +48,7 @@ namespace Opossum2_0_Proto_B
 		{
 			// Rounds the pivot to whole canvas units so that the bounds derived from it also land
 			// on whole units.
-			this.Pivot = (PointF)GH_Convert.ToPoint(this.Pivot);
+			this.Pivot = GH_Convert.ToPoint(this.Pivot);
 
 			/// 1. The component must know its coordinates on the canvas, referred to as Pivot.
 			/// We will also need to generate an internal bounds property, to define explicit 'core' area of the component.

@@ -56,11 +56,9 @@ namespace Opossum2_0_Proto_B
         {
             base.Layout();
 
-            // These values are passed as width and height in that order, so the capsule is 140
-            // wide and 70 high.
-            float height = 140;
-            float width = 70;
-            Bounds = new System.Drawing.RectangleF(Pivot.X, Pivot.Y, height, width);
+            float width = 140;
+            float height = 70;
+            Bounds = new System.Drawing.RectangleF(Pivot.X, Pivot.Y, width, height);
         }
 
         protected override void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel)
