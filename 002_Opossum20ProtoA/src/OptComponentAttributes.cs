@@ -436,7 +436,7 @@ namespace Opossum2_0_Proto_A
             PointF closest = new PointF(target.Left + (target.Width / 2), target.Top);
 
             // find the distance to that point
-            float dist = GH_GraphicsUtil.Distance(anchor, closest) / 1f;
+            float dist = GH_GraphicsUtil.Distance(anchor, closest);
             // The distance is clamped to at least 5 so the control points never coincide with the
             // endpoints.
             if (dist < 5f)
@@ -458,7 +458,7 @@ namespace Opossum2_0_Proto_A
             PointF closest = new PointF(target.Right, target.Top + (target.Height / 2));
 
             // find the distance to that point
-            float dist = GH_GraphicsUtil.Distance(anchor, closest) / 1f;
+            float dist = GH_GraphicsUtil.Distance(anchor, closest);
             if (dist < 5f)
                 dist = 5f;
 
@@ -503,7 +503,7 @@ namespace Opossum2_0_Proto_A
             PointF closest = GH_GraphicsUtil.BoxClosestPoint(anchor, target);
 
             // find the distance to that point
-            float dist = GH_GraphicsUtil.Distance(anchor, closest) / 1f;
+            float dist = GH_GraphicsUtil.Distance(anchor, closest);
 
             var r = new GraphicsPath();
             // The third control point equals the end point, so the curve bends only at the anchor,
@@ -545,7 +545,7 @@ namespace Opossum2_0_Proto_A
             // Find the closest point on the threshold rectangle
             var closest = new PointF((target.Left + target.Right) / 2, target.Top);
             // find the distance to that point
-            float dist = GH_GraphicsUtil.Distance(anchor, closest) / 1f;
+            float dist = GH_GraphicsUtil.Distance(anchor, closest);
 
             var r = new GraphicsPath();
             r.AddBezier(anchor, // the end of sol sliders
@@ -579,7 +579,7 @@ namespace Opossum2_0_Proto_A
 
             // Only the vertical offset sets the curve's spread. For example, anchor Y 100 and
             // target centre Y 130 give 30, so both control points sit 15 units out horizontally.
-            var dist = (float)Math.Abs(anchor.Y - closest.Y) / 1f;
+            var dist = Math.Abs(anchor.Y - closest.Y);
             if (dist < 5) dist = 5;
 
             var r = new GraphicsPath();
@@ -648,12 +648,7 @@ namespace Opossum2_0_Proto_A
 
             hPath.AddLines(p);
             var cap = new CustomLineCap(null, hPath, LineCap.ArrowAnchor);
-            int start, end;
-
-            start = 0;
-            end = 0;
-
-            cap.SetStrokeCaps((LineCap)start, (LineCap)end);
+            cap.SetStrokeCaps(LineCap.Flat, LineCap.Flat);
             // The cap has already been built from hPath, so the local path is released here.
             hPath.Dispose();
 
@@ -1240,11 +1235,11 @@ namespace Opossum2_0_Proto_A
                     return;
                 }
                 componentAttributes.Owner.RecordUndoEvent(strRemoveInput);
-                foreach (IGH_DocumentObject @object in doc.Objects)
+                foreach (IGH_DocumentObject docObject in doc.Objects)
                 {
-                    if (@object.Attributes.Selected && InputGuids.Contains(@object.InstanceGuid))
+                    if (docObject.Attributes.Selected && InputGuids.Contains(docObject.InstanceGuid))
                     {
-                        InputGuids.Remove(@object.InstanceGuid);
+                        InputGuids.Remove(docObject.InstanceGuid);
                     }
                 }
                 componentAttributes.ExpireLayout();
@@ -1292,8 +1287,6 @@ namespace Opossum2_0_Proto_A
                 {
                     return;
                 }
-                Guid id = componentAttributes._highlightedItem;
-                obj = doc.FindObject(id, onlyTopLevelObjects: true);
                 Rectangle rect = GH_Convert.ToRectangle(obj.Attributes.Bounds);
                 rect.Inflate(3, 3);
 
@@ -1379,14 +1372,13 @@ namespace Opossum2_0_Proto_A
                 if (flag_ShowMenuItems[0]) //Add ALL links to...
                 {
                     tsiAddAllLinks =
-                        (ToolStripMenuItem)
                         GH_DocumentObject.Menu_AppendItem(toolStripDropDownMenu, strMenuTexts[0], MenuAddAllLinks,
                             MenuAddAllLinksEnabled());
                 }
 
                 if (flag_ShowMenuItems[1]) //Add SELECTED links to...
                 {
-                    tsiAddSelectedLinks = (ToolStripMenuItem)
+                    tsiAddSelectedLinks =
                         GH_DocumentObject.Menu_AppendItem(toolStripDropDownMenu, strMenuTexts[1],
                         MenuAddSelectedLinks, MenuAddSelectedLinksEnabled());
                 }
@@ -1412,7 +1404,7 @@ namespace Opossum2_0_Proto_A
                         if (docObj != null)
                         {
                             string nName = SubMenuGetNickName(docObj);
-                            ToolStripMenuItem tsi = (ToolStripMenuItem) GH_DocumentObject.Menu_AppendItem(
+                            ToolStripMenuItem tsi = GH_DocumentObject.Menu_AppendItem(
                                 tsiRemoveLink.DropDown, nName,
                                 MenuRemoveLink);
                             // The tag holds the linked guid, which the remove and highlight
