@@ -459,9 +459,9 @@ namespace Opossum2_0_Proto_A
                                 // This index loop throws if a row holds fewer values than
                                 // numberOfObjectives. That lands in the row's catch before the row
                                 // is written.
-                                double temp = 0;
-                                temp = Points.ElementAt(pointsCounter).Value[objectivesCounter];
-                                Debug.WriteLine("PJ pointsMultiple objective y x " + pointsCounter.ToString() + " " + objectivesCounter.ToString() + " " + temp.ToString());
+                                double objectiveValue = 0;
+                                objectiveValue = Points.ElementAt(pointsCounter).Value[objectivesCounter];
+                                Debug.WriteLine("PJ pointsMultiple objective y x " + pointsCounter.ToString() + " " + objectivesCounter.ToString() + " " + objectiveValue.ToString());
                             }
                             //Debugging
 
@@ -475,9 +475,9 @@ namespace Opossum2_0_Proto_A
                             if (tempParameterList != null && tempParameterList.Count > 0)
                             {
                                 //Debugging
-                                for (int xparCount = 0; xparCount < tempParameterList.Count; xparCount++)
+                                for (int parameterCounter = 0; parameterCounter < tempParameterList.Count; parameterCounter++)
                                 {
-                                    Debug.WriteLine("PJ pointsMultiple parameter y x " + pointsCounter.ToString() + " " + xparCount.ToString() + " " + tempParameterList[xparCount].ToString());
+                                    Debug.WriteLine("PJ pointsMultiple parameter y x " + pointsCounter.ToString() + " " + parameterCounter.ToString() + " " + tempParameterList[parameterCounter].ToString());
                                 }
                                 //Debugging
 
@@ -539,23 +539,23 @@ namespace Opossum2_0_Proto_A
                             // Value[0] is written as a single double under ObjectiveValue, while
                             // multi-objective rows use a double array under ObjectiveList. Read
                             // picks the matching call by the saved NumberOfObjectives.
-                            double temp = 0;
+                            double objectiveValue = 0;
                             //Debugging
-                            temp = Points.ElementAt(pointsCounter).Value[0];
-                            Debug.WriteLine("PJ points objective y " + pointsCounter.ToString() + " " + temp.ToString());
+                            objectiveValue = Points.ElementAt(pointsCounter).Value[0];
+                            Debug.WriteLine("PJ points objective y " + pointsCounter.ToString() + " " + objectiveValue.ToString());
                             //Debugging
 
                             // name objective based on the row counter as labelname is fixed
-                            opossumData.SetDouble(ObjectiveValueLabel, pointsCount, temp);
+                            opossumData.SetDouble(ObjectiveValueLabel, pointsCount, objectiveValue);
 
                             IList<decimal> tempParameterList = Points.ElementAt(pointsCounter).Key;
                             string joinedPointKey = "";
                             if (tempParameterList != null && tempParameterList.Count > 0)
                             {
                                 //Debugging
-                                for (int xparCount = 0; xparCount < tempParameterList.Count; xparCount++)
+                                for (int parameterCounter = 0; parameterCounter < tempParameterList.Count; parameterCounter++)
                                 {
-                                    Debug.WriteLine("PJ points parameter y x " + pointsCounter.ToString() + " " + xparCount.ToString() + " " + tempParameterList[xparCount].ToString());
+                                    Debug.WriteLine("PJ points parameter y x " + pointsCounter.ToString() + " " + parameterCounter.ToString() + " " + tempParameterList[parameterCounter].ToString());
                                 }
                                 //Debugging
 
@@ -797,12 +797,12 @@ namespace Opossum2_0_Proto_A
                             }
 
                             //deserialize objective values from row
-                            double[] parameterDoubleArray = null;
+                            double[] objectiveArray = null;
                             List<double> tempObjectiveList = new List<double>();
                             try
                             {
-                                parameterDoubleArray = opossumData.GetDoubleArray(ObjectiveListLabel, pointsCounter);
-                                tempObjectiveList = parameterDoubleArray.ToList<double>();
+                                objectiveArray = opossumData.GetDoubleArray(ObjectiveListLabel, pointsCounter);
+                                tempObjectiveList = objectiveArray.ToList<double>();
                             }
                             catch (Exception ex)
                             {
@@ -837,7 +837,7 @@ namespace Opossum2_0_Proto_A
                                 Environment.NewLine + ex.ToString());
                         } //end catch
 
-                    } //end if rowCount > 0
+                    } //end if PointsCount > 0
 
                 }
                 else if (NumberOfObjectives == 1) //if results was single objective
@@ -879,7 +879,7 @@ namespace Opossum2_0_Proto_A
                                 // The single objective value is stored under its own label, so the
                                 // ObjectiveList entries are never read for a single objective
                                 // result.
-                                tempObjectiveValue = (double)opossumData.GetDouble(ObjectiveValueLabel, pointsCounter);
+                                tempObjectiveValue = opossumData.GetDouble(ObjectiveValueLabel, pointsCounter);
                             }
                             catch (Exception ex)
                             {
@@ -918,7 +918,7 @@ namespace Opossum2_0_Proto_A
                                 Environment.NewLine + ex.ToString());
                         } //end catch
 
-                    } //end if rowCount > 0
+                    } //end if PointsCount > 0
                 }
 
                 // This is set once the chunk is read, so the next Write takes NumberOfObjectives
