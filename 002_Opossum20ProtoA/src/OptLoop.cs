@@ -46,7 +46,7 @@ namespace Opossum2_0_Proto_A
 
         private static double _updateElapsed = 0.0;
 
-        private static double _updateFrequency = 100; // ms
+        private static double _updateInterval = 100; // ms
 
         private static BackgroundWorker _worker;
         private static BenchmarkLog _benchmarkLog;
@@ -169,7 +169,7 @@ namespace Opossum2_0_Proto_A
             _updateElapsed = 0.0;
             // With the previous mark at 100 ms, the first progress report comes once total elapsed
             // exceeds 200 ms.
-            _stopwatchPreviousMilliseconds = _updateFrequency;
+            _stopwatchPreviousMilliseconds = _updateInterval;
 
             //return if the user hits stop or escape in the meantime.
             if (worker.CancellationPending)
@@ -241,7 +241,7 @@ namespace Opossum2_0_Proto_A
 
             Debug.WriteLine($"OptLoop EvaluateFunction Hypervolume: {hyperVolume} Variables: {variablesStr}");
 
-            // Time since the last progress report, compared with _updateFrequency below.
+            // Time since the last progress report, compared with _updateInterval below.
             _updateElapsed = _stopwatchTotal.ElapsedMilliseconds - _stopwatchPreviousMilliseconds;
 
             //restart the stopwatch for the optimization loop
@@ -302,7 +302,7 @@ namespace Opossum2_0_Proto_A
             }
 
             // Throttles progress reports to roughly one per 100 ms.
-            if (_updateElapsed > _updateFrequency)
+            if (_updateElapsed > _updateInterval)
             {
                 // Percentage 100 carries best values; RecalculateObjectives uses 0 to carry
                 // parameters for a model update.

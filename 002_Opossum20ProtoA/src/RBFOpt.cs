@@ -96,8 +96,7 @@ namespace Opossum2_0_Proto_A
             // Normal default setting for RBFOpt
             if (OptLoop.BolMaxIter & !OptLoop.BolUseExpertSettings)
             {
-                var evaluationsReplace = OptLoop.MaxIter;
-                opossumSettings = Regex.Replace(opossumSettings, @"(?<=--max_iterations )\d+", evaluationsReplace.ToString());
+                opossumSettings = Regex.Replace(opossumSettings, @"(?<=--max_iterations )\d+", OptLoop.MaxIter.ToString());
             }
             Debug.WriteLine("MZ RBFOpt opossumSettings -> " + opossumSettings);
 
@@ -111,7 +110,7 @@ namespace Opossum2_0_Proto_A
                   settings.RbfOptSettings + " " +
                   opossumSettings + " " + // --max_iterations from ExpertSetting window are passed by here
                   $"--log \"{installFolder}\\RBFOpt_log.txt\" " +
-                  $"--save_state_interval {10} " +
+                  "--save_state_interval 10 " +
                   $"--save_state_file \"{Path.GetDirectoryName(documentPath)}\\{GrasshopperInOut.ModelName}\" ";
 
             Debug.WriteLine("MZ RBFOpt rbfOptSettings -> " + rbfOptSettings);

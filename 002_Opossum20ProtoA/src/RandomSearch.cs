@@ -38,13 +38,13 @@ namespace Opossum2_0_Proto_A
         }
         public List<decimal> GetVariableValues(List<Variable> variables)
         {
-            var strVariableValue = new List<decimal>();
+            var values = new List<decimal>();
             foreach (var v in variables)
             {
-                strVariableValue.Add(v.RandomValue(rand));
+                values.Add(v.RandomValue(rand));
 
             }
-            return strVariableValue;
+            return values;
         }
         public string GetErrorMessage()
         {
@@ -59,7 +59,6 @@ namespace Opossum2_0_Proto_A
             GrasshopperInOut input_GH_IO)
         {
             if (!_settings.ContainsKey(preset)) return false;
-            var settings = _settings[preset];
 
             for (;;)
             {
